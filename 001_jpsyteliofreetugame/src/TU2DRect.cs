@@ -1,0 +1,61 @@
+using jp.sytelio.free.tuogl;
+
+namespace jp.sytelio.free.tugame
+{
+    public class TU2DRect : TU2DShape, ITU2DDraw
+    {
+
+        public float Width;
+        public float Height;
+
+        public TU2DRect(float x, float y, float width, float height)
+            : base(x, y)
+        {
+            Width = width;
+            Height = height;
+        }
+
+        public TU2DRect(float x, float y)
+            : base(x, y)
+        {
+        }
+
+        public TU2DRect()
+        {
+        }
+
+        /// <summary>
+        /// X and Y are the center of the rectangle; the corners are X ± Width/2 and Y ± Height/2.
+        /// </summary>
+        public virtual void draw(float x, float y) {
+    	    base.draw();
+            TUMain.fillRect(getFX() + x, getFY() + y, getTX() + x, getTY() + y);
+        }
+
+        public void draw()
+        {
+            draw(0, 0);
+        }
+
+        public float getFX()
+        {
+            return (float)(X - Width / 2);
+        }
+
+        public float getFY()
+        {
+            return (float)(Y - Height / 2);
+        }
+
+        public float getTX()
+        {
+            return (float)(X + Width / 2);
+        }
+
+        public float getTY()
+        {
+            return (float)(Y + Height / 2);
+        }
+    }
+
+}

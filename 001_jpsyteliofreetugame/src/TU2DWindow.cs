@@ -1,0 +1,86 @@
+using jp.sytelio.free.tuogl;
+using System.Runtime.InteropServices;
+namespace jp.sytelio.free.tugame
+{
+    public class TU2DWindow : TU2DRect
+    {
+        public float BorderWidth;
+        public uint BorderColor = (0xFFFFFFFF);
+        public float Margin;
+        public TU2DWindow(float x, float y, float width, float height)
+            : base(x, y, width, height)
+        {
+            // The ARGB value has a nonzero alpha byte, so the fill color is always applied.
+            ARGB = (uint)3707764736;
+        }
+
+        public override void draw(float x, float y)
+        {
+            // The fill is drawn first, then the four border strips on top of it. The border
+            // ignores the x and y offset.
+            base.draw(x, y);
+            if (BorderWidth != 0)
+            {
+                // The strips are inset by half the margin at their ends so the corners meet.
+                float margin = Margin / 2;
+                TUMain.setColor(BorderColor);
+                TUMain.fillRect(getFMX(), getFMY() + margin,
+                        getFMX() + BorderWidth, getTMY() - margin);
+                TUMain.fillRect(getTMX(), getFMY() + margin,
+                        getTMX() - BorderWidth, getTMY() - margin);
+                TUMain.fillRect(getFMX() + margin, getFMY(),
+                        getTMX() - margin, getFMY() + BorderWidth);
+                TUMain.fillRect(getFMX() + margin, getTMY(),
+                        getTMX() - margin, getTMY() - BorderWidth);
+            }
+        }
+
+        public float getFBX()
+        {
+            return (float)(getFMX() + BorderWidth);
+        }
+
+        public float getFBY()
+        {
+            return (float)(getFMY() + BorderWidth);
+        }
+
+        public float getFMX()
+        {
+            return (float)(getFX() + Margin);
+        }
+
+        public float getFMY()
+        {
+            return (float)(getFY() + Margin);
+        }
+
+        public float getTBX()
+        {
+            return (float)(getTMX() - BorderWidth);
+        }
+
+        public float getTBY()
+        {
+            return (float)(getTMY() - BorderWidth);
+        }
+
+        public float getTMX()
+        {
+            return (float)(getTX() - Margin);
+        }
+
+        public float getTMY()
+        {
+            return (float)(getTY() - Margin);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)] 
+        public bool isBorder(float x, float y)
+        {
+            // True only strictly inside the border's inner edge; points on the border itself are
+            // excluded.
+            return getFBX() < x && getTBX() > x && getFBY() < y && getTBY() > y;
+        }
+    }
+}
