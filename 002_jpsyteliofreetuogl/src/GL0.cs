@@ -37,7 +37,17 @@ private static IntPtr s_hDC= default(IntPtr);
 public static void end() {
 	SwapBuffers();
 	MakeCurrent((PaintEventArgs)null);
+	// The paint Graphics stays busy while its HDC is held, so it is handed back here.
+	if (s_g != null) {
+		s_g.ReleaseHdc(s_hDC);
+		s_g= null;
+	}
 }
+
+/// <summary>
+/// Graphics of the paint event whose HDC is held until end().
+/// </summary>
+private static Graphics s_g= null;
 
 /// <summary>
 /// Shares 0x1404 with _INT, so sizeType and getType cannot tell a fixed type from an int.
@@ -135,6 +145,47 @@ public static int _TRIANGLES= 0x0004;
 public static int _TRUE= 0x0001;
 public static int _VERTEX_ARRAY= 0x8074;
 public static int _VIEWPORT= 0x0BA2;
+
+/// <summary>
+/// The GL_NAME spellings that GL1, TUElements, TUFont, TUPrimitive and TUString read.
+/// </summary>
+public static int GL_ALPHA= _ALPHA;
+public static int GL_ARRAY_BUFFER= _ARRAY_BUFFER;
+public static int GL_BGRA= _BGRA;
+public static int GL_BLEND= _BLEND;
+public static int GL_BYTE= _BYTE;
+public static int GL_COLOR_ARRAY= _COLOR_ARRAY;
+public static int GL_DEPTH_COMPONENT= _DEPTH_COMPONENT;
+public static int GL_DOUBLE= _DOUBLE;
+public static int GL_ELEMENT_ARRAY_BUFFER= _ELEMENT_ARRAY_BUFFER;
+public static int GL_FLOAT= _FLOAT;
+public static int GL_INT= _INT;
+public static int GL_KEEP= _KEEP;
+public static int GL_LIGHTING= _LIGHTING;
+public static int GL_LINEAR= _LINEAR;
+public static int GL_MODELVIEW= _MODELVIEW;
+public static int GL_NEAREST= _NEAREST;
+public static int GL_NONE= _NONE;
+public static int GL_NORMAL_ARRAY= _NORMAL_ARRAY;
+public static int GL_ONE_MINUS_SRC_ALPHA= _ONE_MINUS_SRC_ALPHA;
+public static int GL_PROJECTION= _PROJECTION;
+public static int GL_SHORT= _SHORT;
+public static int GL_SRC_ALPHA= _SRC_ALPHA;
+public static int GL_STATIC_DRAW= _STATIC_DRAW;
+public static int GL_TEXTURE= _TEXTURE;
+public static int GL_TEXTURE_2D= _TEXTURE_2D;
+public static int GL_TEXTURE_COORD_ARRAY= _TEXTURE_COORD_ARRAY;
+public static int GL_TEXTURE_MAG_FILTER= _TEXTURE_MAG_FILTER;
+public static int GL_TEXTURE_MIN_FILTER= _TEXTURE_MIN_FILTER;
+public static int GL_TEXTURE_WRAP_S= _TEXTURE_WRAP_S;
+public static int GL_TEXTURE_WRAP_T= _TEXTURE_WRAP_T;
+public static int GL_TRIANGLES= _TRIANGLES;
+public static int GL_TRIANGLE_STRIP= _TRIANGLE_STRIP;
+public static int GL_UNSIGNED_BYTE= _UNSIGNED_BYTE;
+public static int GL_UNSIGNED_INT= _UNSIGNED_INT;
+public static int GL_UNSIGNED_SHORT= _UNSIGNED_SHORT;
+public static int GL_VERTEX_ARRAY= _VERTEX_ARRAY;
+public static int GL_PROJECTION_MATRIX= 0x0BA7;
 
 
 /// <summary>
@@ -368,11 +419,39 @@ public static unsafe void init(
 	Module1.ReleaseDC(hWnd, hDC);
 }
 
+/// <summary>
+/// A default double-buffered RGBA format with 32-bit colour, 24-bit depth and 8-bit stencil.
+/// </summary>
+public static void init(IntPtr ipHWnd) {
+	tagPIXELFORMATDESCRIPTOR pfd= new tagPIXELFORMATDESCRIPTOR();
+	pfd.nSize= (ushort)System.Runtime.InteropServices.Marshal.SizeOf(typeof(tagPIXELFORMATDESCRIPTOR));
+	pfd.nVersion= 1;
+	pfd.dwFlags= Module1.PFD_DRAW_TO_WINDOW | Module1.PFD_SUPPORT_OPENGL | Module1.PFD_DOUBLEBUFFER;
+	pfd.iPixelType= Module1.PFD_TYPE_RGBA;
+	pfd.cColorBits= 32;
+	pfd.cDepthBits= 24;
+	pfd.cStencilBits= 8;
+	init(ipHWnd, pfd);
+}
+
+/// <summary>
+/// Chooses and sets the pixel format closest to pfd on the device context, then creates a
+/// rendering context for it; returns null when no format fits.
+/// </summary>
+public static unsafe HGLRC__* createContext(HDC__* hDC, tagPIXELFORMATDESCRIPTOR pfd) {
+	int format= Module1.ChoosePixelFormat(hDC, &pfd);
+	if (format == 0 || Module1.SetPixelFormat(hDC, format, &pfd) == 0) {
+		return null;
+	}
+	return Module1.wglCreateContext(hDC);
+}
+
 public static unsafe void MakeCurrent(PaintEventArgs e) {
 	if (e == null) {
 		Module1.wglMakeCurrent((HDC__*)s_hDC.ToInt32(), null);
 	}
 	else {
+		s_g = e.Graphics;
 		s_hDC = e.Graphics.GetHdc();
 		MakeCurrent();
 	}

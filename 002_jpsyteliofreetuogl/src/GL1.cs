@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Security;
+using System.Runtime.InteropServices;
 using System.Drawing;
 using jp.sytelio.free.tuogl.java.nio;
 using Buffer = jp.sytelio.free.tuogl.java.nio.Buffer;
@@ -934,6 +935,144 @@ namespace jp.sytelio.free.tuogl
                 int width, int height, int format, 
                 int type, void* pixels) {
             app.glReadPixels(x, y, width, height, (uint)format, (uint)type, pixels);
+        }
+
+        public static unsafe void BindBuffer(int target, uint buffer) {
+            app.glBindBuffer((uint)target, buffer);
+        }
+
+        public static unsafe void BindVertexArray(uint array) {
+            app.glBindVertexArray(array);
+        }
+
+        public static unsafe void BufferData(int target, int size, void* data, int usage) {
+            app.glBufferData((uint)target, (IntPtr)size, data, (uint)usage);
+        }
+
+        public static unsafe void DeleteBuffer(uint buffer) {
+            app.glDeleteBuffers(1, &buffer);
+        }
+
+        public static unsafe void DeleteTexture(int texture) {
+            DeleteTextures(1, &texture);
+        }
+
+        public static unsafe void DeleteVertexArray(uint array) {
+            app.glDeleteVertexArrays(1, &array);
+        }
+
+        public static unsafe int GenBuffer() {
+            uint buffer = 0;
+            app.glGenBuffers(1, &buffer);
+            return (int)buffer;
+        }
+
+        public static unsafe int GenTexture() {
+            int texture = 0;
+            GenTextures(1, &texture);
+            return texture;
+        }
+
+        public static unsafe double[] GetDoublev(int pname, double[] prms) {
+            fixed (double* p = prms) app.glGetDoublev((uint)pname, p);
+            return prms;
+        }
+
+        public static unsafe float[] GetFloatv(int pname, float[] prms) {
+            fixed (float* p = prms) app.glGetFloatv((uint)pname, p);
+            return prms;
+        }
+
+        public static unsafe int[] GetIntegerv(int pname, int[] prms) {
+            fixed (int* p = prms) app.glGetIntegerv((uint)pname, p);
+            return prms;
+        }
+
+        public static unsafe void Lightfv(int light, int pname, float[] prms) {
+            fixed (float* p = prms) Lightfv(light, pname, p);
+        }
+
+        /// <summary>
+        /// Reads the value of one pixel of the given format, for example its depth.
+        /// </summary>
+        public static unsafe float ReadPixelFloat(int x, int y, int format) {
+            float value = 0;
+            ReadPixels(x, y, 1, 1, format, GL_FLOAT, &value);
+            return value;
+        }
+
+        public static void setClientState(int array, bool enable) {
+            if (enable) {
+                EnableClientState(array);
+            } else {
+                DisableClientState(array);
+            }
+        }
+
+        public static unsafe void TexGendv(int coord, int pname, double[] prms) {
+            fixed (double* p = prms) TexGendv(coord, pname, p);
+        }
+
+        /// <summary>
+        /// Uploads the bitmap's 32-bit pixels, which System.Drawing keeps in B, G, R, A order.
+        /// </summary>
+        public static unsafe void TexImage2D(int target, int level, int internalformat, Bitmap bitmap, int type, int border) {
+            fixed (byte* p = TULib.getPixels(bitmap)) {
+                TexImage2D(target, level, internalformat, bitmap.Width, bitmap.Height, border, GL_BGRA, type, p);
+            }
+        }
+
+        public static unsafe void TexSubImage2D<T>(int target, int level, int xoffset, int yoffset, int width, int height, int format, T[] pixels) {
+            GCHandle h = GCHandle.Alloc(pixels, GCHandleType.Pinned);
+            try {
+                TexSubImage2D(target, level, xoffset, yoffset, width, height, format, getUType(pixels), (void*)h.AddrOfPinnedObject());
+            } finally {
+                h.Free();
+            }
+        }
+
+        /// <summary>
+        /// Maps window coordinates back to object coordinates with the current modelview,
+        /// projection and viewport; returns 0 when the matrices cannot be inverted.
+        /// </summary>
+        public static unsafe int UnProject(float winx, float winy, float winz, float[] obj) {
+            double[] mv = GetDoublev(_MODELVIEW_MATRIX, 16);
+            double[] pr = GetDoublev(GL_PROJECTION_MATRIX, 16);
+            int[] vp = GetIntegerv(_VIEWPORT, 4);
+            double x, y, z;
+            int result;
+            fixed (double* m = mv, p = pr) fixed (int* v = vp) {
+                result = UnProject(winx, winy, winz, m, p, v, &x, &y, &z);
+            }
+            obj[0] = (float)x;
+            obj[1] = (float)y;
+            obj[2] = (float)z;
+            return result;
+        }
+
+        /// <summary>
+        /// Client arrays handed to GL stay pinned until the next array of the same kind replaces
+        /// them, since GL reads them only when drawing.
+        /// </summary>
+        private static GCHandle s_hVertex, s_hColor;
+
+        private static unsafe void* pin(ref GCHandle h, Array ary) {
+            if (h.IsAllocated) {
+                if (h.Target == ary) {
+                    return (void*)h.AddrOfPinnedObject();
+                }
+                h.Free();
+            }
+            h = GCHandle.Alloc(ary, GCHandleType.Pinned);
+            return (void*)h.AddrOfPinnedObject();
+        }
+
+        public static unsafe void ColorPointer<T>(int size, int type, int stride, T[] pointer) {
+            ColorPointer(size, type, stride, pin(ref s_hColor, pointer));
+        }
+
+        public static unsafe void VertexPointer<T>(int size, int type, int stride, T[] pointer) {
+            VertexPointer(size, type, stride, pin(ref s_hVertex, pointer));
         }
     }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 
 namespace jp.sytelio.free.tuogl
@@ -144,15 +145,15 @@ namespace jp.sytelio.free.tuogl
 				x = (float)(x - fscale / 2.0);
 				if (Border != 0x00000000)
 				{
-					GL1.Color4(Border);
+					setColor(Border);
 					drawMain(wc, x - 0.125f, y + 0.125f, w, h);
 					drawMain(wc, x + 0.375f, y + 0.125f, w, h);
 					drawMain(wc, x - 0.125f, y - 0.375f, w, h);
 					drawMain(wc, x + 0.375f, y - 0.375f, w, h);
 				}
-				GL1.Color4(Color & 0xaaffffff);
+				setColor(Color & 0xaaffffff);
 				drawMain(wc, (float)(x + 0.25), (float)(y - 0.25), w, h);
-				GL1.Color4(Color);
+				setColor(Color);
 				drawMain(wc, x, y, w, h);
 				// Returns wi, not getWidth, so text drawn with a colour advances by the narrower
 				// width.
@@ -175,6 +176,8 @@ namespace jp.sytelio.free.tuogl
 			int idx;
 			bool b1, b2;
 			float r;
+
+			if (m_build != null) return addQuad(wc, x, y, width, height);
 
 			bool alreadyInit = checkInit();
 
@@ -210,6 +213,121 @@ namespace jp.sytelio.free.tuogl
 
 			r = getWidth(wc, width);
 			return r;
+		}
+
+		/// <summary>
+		/// Element vertices are shorts in 1/UNIT steps, so glyphs keep their fractional placement.
+		/// </summary>
+		protected const float UNIT = 16f;
+		/// <summary>
+		/// While createTUElements runs, drawMain collects each glyph's quad here (x, y, z, s, t and
+		/// R, G, B, A per vertex) instead of drawing it.
+		/// </summary>
+		protected System.Collections.Generic.List<short> m_build = null;
+		protected System.Collections.Generic.List<byte> m_buildColor = null;
+		protected uint m_uColor;
+
+		protected void setColor(uint argb)
+		{
+			m_uColor = argb;
+			if (m_build == null) GL1.Color4(argb);
+		}
+
+		/// <summary>
+		/// Builds the text once as elements, one textured quad per glyph, laid out as
+		/// draw(char[], x, y, width, height) lays it out.
+		/// </summary>
+		public TUElements createTUElements(char[] wca, float x, float y, float width, float height)
+		{
+			System.Collections.Generic.List<short> build = new System.Collections.Generic.List<short>();
+			System.Collections.Generic.List<byte> color = new System.Collections.Generic.List<byte>();
+			m_build = build;
+			m_buildColor = color;
+			m_uColor = Color;
+			try
+			{
+				draw(wca, x, y, width, height);
+			}
+			finally
+			{
+				m_build = null;
+				m_buildColor = null;
+			}
+			int n = build.Count / 5;
+			short[] vtx = new short[n * 3];
+			short[] tex = new short[n * 2];
+			for (int i = 0; i < n; i++)
+			{
+				build.CopyTo(i * 5, vtx, i * 3, 3);
+				build.CopyTo(i * 5 + 3, tex, i * 2, 2);
+			}
+			TUPrimitive tup = new TUPrimitive(vtx, 3);
+			tup.TexCoord = new TUBufferEx(tex, GL1.GL_SHORT);
+			tup.TexCoord.GLSize = 2;
+			tup.Color = new TUBufferEx(color.ToArray(), GL1.GL_UNSIGNED_BYTE);
+			tup.Color.GLSize = 4;
+			tup.createNormalPlane(GL1.GL_BYTE);
+			return new TUElements(tup);
+		}
+
+		protected float addQuad(char wc, float x, float y, float width, float height)
+		{
+			if (!isInit()) init(24);
+			GL1.BindTexture(GL1.GL_TEXTURE_2D, (uint)iTexID);
+			int idx = getIndex(wc);
+			short tx0 = getX(idx), ty0 = getY(idx);
+			short tx1 = (short)(tx0 + sFontSize), ty1 = (short)(ty0 + sFontSize);
+			float y1 = bReverse ? y + height : y - height;
+			// Strip order as VertexPointerWH gives it, drawn as the triangles 0 1 2 and 2 1 3.
+			float[] vx = { x, x, x + width, x + width };
+			float[] vy = { y, y1, y, y1 };
+			short[] ts = { tx0, tx0, tx1, tx1 };
+			short[] tt = { ty0, ty1, ty0, ty1 };
+			foreach (int v in new int[] { 0, 1, 2, 2, 1, 3 })
+			{
+				m_build.Add((short)Math.Round(vx[v] * UNIT));
+				m_build.Add((short)Math.Round(vy[v] * UNIT));
+				m_build.Add(0);
+				m_build.Add(ts[v]);
+				m_build.Add(tt[v]);
+				m_buildColor.Add(TULib.toByte(m_uColor, 2));
+				m_buildColor.Add(TULib.toByte(m_uColor, 1));
+				m_buildColor.Add(TULib.toByte(m_uColor, 0));
+				m_buildColor.Add(TULib.toByte(m_uColor, 3));
+			}
+			m_fa[idx] = (float)(m_fa[idx] + 1.0);
+			fCount = (float)(fCount + 1.0);
+			return getWidth(wc, width);
+		}
+
+		/// <summary>
+		/// Draws elements made by createTUElements from the font texture, then puts back the
+		/// texture state and matrices it changed.
+		/// </summary>
+		public void draw(TUElements tue)
+		{
+			bool alreadyInit = checkInit();
+			GL1.BindTexture(GL1.GL_TEXTURE_2D, (uint)iTexID);
+			bool b1 = GL1.IsEnabled(GL1.GL_TEXTURE_COORD_ARRAY);
+			if (!b1)
+			{
+				GL1.EnableClientState(GL1.GL_TEXTURE_COORD_ARRAY);
+			}
+			bool b2 = checkScaleTexture();
+			GL1.PushMatrix();
+			GL1.Scalef(1f / UNIT, 1f / UNIT, 1f);
+			tue.draw();
+			GL1.PopMatrix();
+			if (!b2)
+				popMatrix();
+			if (!b1)
+			{
+				GL1.DisableClientState(GL1.GL_TEXTURE_COORD_ARRAY);
+			}
+			if (!alreadyInit)
+			{
+				GL1.Disable(GL1.GL_TEXTURE_2D);
+			}
 		}
 
 		public float drawMatrix(char wc, float x, float y, float f)

@@ -440,6 +440,19 @@ namespace jp.sytelio.free.tuogl
             return readBitmapDataAddress(getFontBitmap(wc, font,PixelFormat.Format32bppArgb, col));
         }
 
+        /// <summary>
+        /// A font.Size-square bitmap with the glyph drawn in col on black.
+        /// </summary>
+        public static Bitmap getFontBitmap([MarshalAs( UnmanagedType.U2 )] char wc, Font font, PixelFormat pf, Color col) {
+            int size = ( int )( font.Size );
+            Bitmap bmp = new Bitmap( size, size, pf );
+            using ( Graphics g = Graphics.FromImage( bmp ) ) {
+                g.Clear( Color.Black );
+                drawText( g, wc.ToString(), font, 0, 0, col );
+            }
+            return bmp;
+        }
+
         // IntDataTexture用
         public static int getGLType<T>(T[] ary)
         {

@@ -41,6 +41,9 @@ namespace jp.sytelio.free.tuogl
         [DllImport(GL)] public static extern void glFrustum(double left, double right, double bottom, double top, double zNear, double zFar);
         [DllImport(GL)] public static extern void glFlush();
         [DllImport(GL)] public static extern void glGenTextures(int n, uint* textures);
+        [DllImport(GL)] public static extern void glGetDoublev(uint pname, double* prms);
+        [DllImport(GL)] public static extern void glGetFloatv(uint pname, float* prms);
+        [DllImport(GL)] public static extern void glGetIntegerv(uint pname, int* prms);
         /// <summary>
         /// GLboolean is one byte, so this is declared as byte rather than bool to avoid the default
         /// four-byte marshalling of bool.
@@ -75,6 +78,39 @@ namespace jp.sytelio.free.tuogl
         [DllImport(GL)] public static extern void glVertexPointer(int size, uint type, int stride, void* pointer);
         [DllImport(GL)] public static extern void glViewport(int x, int y, int width, int height);
         [DllImport(GL)] public static extern void glReadPixels(int x, int y, int width, int height, uint format, uint type, void* pixels);
+
+        [DllImport(GL)] public static extern System.IntPtr wglGetProcAddress(string name);
+
+        public delegate void PFNGLGENBUFFERSPROC(int n, uint* buffers);
+        public delegate void PFNGLBINDBUFFERPROC(uint target, uint buffer);
+        public delegate void PFNGLBUFFERDATAPROC(uint target, System.IntPtr size, void* data, uint usage);
+        public delegate void PFNGLDELETEBUFFERSPROC(int n, uint* buffers);
+        public delegate void PFNGLBINDVERTEXARRAYPROC(uint array);
+        public delegate void PFNGLDELETEVERTEXARRAYSPROC(int n, uint* arrays);
+
+        /// <summary>
+        /// Looked up once a context is current, on first use.
+        /// </summary>
+        public static T getProc<T>(ref T proc, string name) where T : class
+        {
+            if (proc == null)
+            {
+                proc = Marshal.GetDelegateForFunctionPointer(wglGetProcAddress(name), typeof(T)) as T;
+            }
+            return proc;
+        }
+        private static PFNGLGENBUFFERSPROC s_genBuffers;
+        private static PFNGLBINDBUFFERPROC s_bindBuffer;
+        private static PFNGLBUFFERDATAPROC s_bufferData;
+        private static PFNGLDELETEBUFFERSPROC s_deleteBuffers;
+        private static PFNGLBINDVERTEXARRAYPROC s_bindVertexArray;
+        private static PFNGLDELETEVERTEXARRAYSPROC s_deleteVertexArrays;
+        public static void glGenBuffers(int n, uint* buffers) { getProc(ref s_genBuffers, "glGenBuffers")(n, buffers); }
+        public static void glBindBuffer(uint target, uint buffer) { getProc(ref s_bindBuffer, "glBindBuffer")(target, buffer); }
+        public static void glBufferData(uint target, System.IntPtr size, void* data, uint usage) { getProc(ref s_bufferData, "glBufferData")(target, size, data, usage); }
+        public static void glDeleteBuffers(int n, uint* buffers) { getProc(ref s_deleteBuffers, "glDeleteBuffers")(n, buffers); }
+        public static void glBindVertexArray(uint array) { getProc(ref s_bindVertexArray, "glBindVertexArray")(array); }
+        public static void glDeleteVertexArrays(int n, uint* arrays) { getProc(ref s_deleteVertexArrays, "glDeleteVertexArrays")(n, arrays); }
 
         [DllImport(GLU)] public static extern void gluLookAt(double eyex, double eyey, double eyez, double centerx, double centery, double centerz, double upx, double upy, double upz);
         [DllImport(GLU)] public static extern void gluPerspective(double fovy, double aspect, double zNear, double zFar);

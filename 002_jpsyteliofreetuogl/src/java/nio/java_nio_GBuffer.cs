@@ -11,6 +11,24 @@ namespace jp.sytelio.free.tuogl.java.nio
             // Limit starts at capacity, so the whole array is writable until limit is lowered.
             limit( capacity() );
         }
+        public GBuffer( int capacity ) : this( new byte[capacity] ) { ; }
+
+        public override int capacity() { return Data.Length; }
+
+        /// <summary>
+        /// Data is pinned on first use and stays pinned while this buffer lives, so the address
+        /// stays valid for GL until it draws.
+        /// </summary>
+        private System.Runtime.InteropServices.GCHandle m_hData;
+        public override unsafe void* ptr() {
+            if ( !m_hData.IsAllocated ) {
+                m_hData = System.Runtime.InteropServices.GCHandle.Alloc( Data, System.Runtime.InteropServices.GCHandleType.Pinned );
+            }
+            return ( byte* )m_hData.AddrOfPinnedObject() + position();
+        }
+        ~GBuffer() {
+            if ( m_hData.IsAllocated ) m_hData.Free();
+        }
         // get------------
 
         public byte get() {
@@ -68,6 +86,13 @@ namespace jp.sytelio.free.tuogl.java.nio
             // Relative bulk put writes at the current position but leaves the position unchanged,
             // unlike the single-value relative puts.
             return put<U>(m_iPosition, src, offset, length);
+        }
+
+        /// offset and length count elements of src; idx is a byte index; position is unchanged.
+        public GBuffer<T> put<U>( int idx, U[] src, int offset, int length ) {
+            int size = System.Buffer.ByteLength( src ) / Math.Max( src.Length, 1 );
+            System.Buffer.BlockCopy( src, offset * size, Data, idx, length * size );
+            return this;
         }
 
         public GBuffer<T> put( SByte val )  {
