@@ -62,11 +62,28 @@ void *wglCreateContext(void *hdc)
 	return glXCreateContext(s_dpy, s_vi, NULL, True);
 }
 
+/*
+ * Mono sizes a form's client window to the whole form (frame included) inside a parent of the
+ * client size, so GL's bottom-left origin would sit below the visible area; on Windows the DC is
+ * the client area. The window is fitted to its parent before drawing.
+ */
+static void fit(Window w)
+{
+	Window root, parent, *kids = NULL;
+	unsigned int n;
+	XWindowAttributes a, pa;
+	if (!XQueryTree(s_dpy, w, &root, &parent, &kids, &n)) return;
+	if (kids) XFree(kids);
+	if (parent == root || !XGetWindowAttributes(s_dpy, w, &a) || !XGetWindowAttributes(s_dpy, parent, &pa)) return;
+	if (a.width > pa.width || a.height > pa.height) XResizeWindow(s_dpy, w, pa.width, pa.height);
+}
+
 int wglMakeCurrent(void *hdc, void *hglrc)
 {
 	(void)hdc;
 	if (!display()) return 0;
 	if (!hglrc) return glXMakeCurrent(s_dpy, None, NULL);
+	fit(s_win);
 	return glXMakeCurrent(s_dpy, s_win, (GLXContext)hglrc);
 }
 

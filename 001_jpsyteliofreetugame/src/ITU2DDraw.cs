@@ -1,10 +1,10 @@
 namespace jp.sytelio.free.tugame
 {
 	/// <summary>
-	/// Drawn at an offset x, y.
+	/// Drawn at an offset x, y; returns whether the item was drawn.
 	/// </summary>
 	public interface ITU2DDraw
 	{
-		void draw(float x, float y);
+		bool draw(float x, float y);
 	}
 }

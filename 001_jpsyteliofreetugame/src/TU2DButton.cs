@@ -25,11 +25,27 @@ namespace jp.sytelio.free.tugame
 			// asked when the point lies inside the border.
 			return Choose != null && isBorder(x, y) && Choose.choose(this);
 		}
-		public override void draw(float x, float y)
+		public override bool draw(float x, float y)
 		{
-			base.draw(x, y);
+			if (!base.draw(x, y)) return false;
 			CA0.draw(x, y);
 			CA1.draw(x, y);
+			return true;
+		}
+
+		/// <summary>
+		/// One button a row: x, y, width, height, caption, small caption.
+		/// </summary>
+		public static TU2DButton[] readAssets(string path)
+		{
+			string[][] sj = jp.sytelio.free.tuogl.TUAssets.readTSV(path);
+			TU2DButton[] tub = new TU2DButton[sj.Length];
+			for (int i = 0; i < sj.Length; i++)
+			{
+				tub[i] = new TU2DButton(jp.sytelio.free.tuogl.TULib.toFloat(sj[i][0]), jp.sytelio.free.tuogl.TULib.toFloat(sj[i][1]),
+					jp.sytelio.free.tuogl.TULib.toFloat(sj[i][2]), jp.sytelio.free.tuogl.TULib.toFloat(sj[i][3]), sj[i][4], sj[i][5]);
+			}
+			return tub;
 		}
 		public bool isDown()
 		{

@@ -27,17 +27,19 @@ namespace jp.sytelio.free.tugame
             CA = new TUCharArray();
         }
 
-        public virtual void draw(float x, float y)
+        public virtual bool draw(float x, float y)
         {
+            if (!Enable) return false;
             // A zero font size falls back to the font's own size, once, on the first draw.
             if (FontHeight == 0) FontHeight = CA.getFont().fSize;
 	        if (FontWidth == 0) FontWidth = CA.getFont().fSize;
 	        base.draw();
 	        if (CA != null) CA.draw(getX() + x, getY() + y, FontWidth, FontHeight);
+            return true;
         }
 
-        public void draw() {
-    	    draw(0,0);
+        public override bool draw() {
+    	    return draw(0,0);
         }
 
         public override float getHeight() {

@@ -27,14 +27,16 @@ namespace jp.sytelio.free.tugame
         /// <summary>
         /// X and Y are the center of the rectangle; the corners are X ± Width/2 and Y ± Height/2.
         /// </summary>
-        public virtual void draw(float x, float y) {
+        public virtual bool draw(float x, float y) {
+            if (!Enable) return false;
     	    base.draw();
             TUMain.fillRect(getFX() + x, getFY() + y, getTX() + x, getTY() + y);
+            return true;
         }
 
-        public void draw()
+        public override bool draw()
         {
-            draw(0, 0);
+            return draw(0, 0);
         }
 
         public float getFX()

@@ -16,6 +16,11 @@ namespace jp.sytelio.free.tugame
 
         public uint ARGB;
 
+        /// <summary>
+        /// A disabled shape draws nothing and its draw returns false.
+        /// </summary>
+        public bool Enable = true;
+
         public TU2DShape(float x, float y)
         {
             X = x;
@@ -27,12 +32,13 @@ namespace jp.sytelio.free.tugame
 
         }
 
-        public void draw() {
+        public virtual bool draw() {
     	    // Color is set only when the alpha byte is nonzero; otherwise the current GL color
     	    // stays in effect.
     	    if ((ARGB & 0xFF000000) != 0) {
                 GL1.Color4(ARGB);
     	    }
+            return true;
         }
 
         public virtual float getHeight() {

@@ -1,4 +1,5 @@
 using jp.sytelio.free.tuogl;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 namespace jp.sytelio.free.tugame
 {
@@ -7,6 +8,15 @@ namespace jp.sytelio.free.tugame
         public float BorderWidth;
         public uint BorderColor = (0xFFFFFFFF);
         public float Margin;
+        /// <summary>
+        /// Items drawn in order after the fill and the border, at the window's offset.
+        /// </summary>
+        public List<ITU2DDraw> Children = new List<ITU2DDraw>();
+
+        public TU2DWindow() : this(0, 0, 0, 0)
+        {
+        }
+
         public TU2DWindow(float x, float y, float width, float height)
             : base(x, y, width, height)
         {
@@ -14,11 +24,11 @@ namespace jp.sytelio.free.tugame
             ARGB = (uint)3707764736;
         }
 
-        public override void draw(float x, float y)
+        public override bool draw(float x, float y)
         {
             // The fill is drawn first, then the four border strips on top of it. The border
             // ignores the x and y offset.
-            base.draw(x, y);
+            if (!base.draw(x, y)) return false;
             if (BorderWidth != 0)
             {
                 // The strips are inset by half the margin at their ends so the corners meet.
@@ -33,6 +43,39 @@ namespace jp.sytelio.free.tugame
                 TUMain.fillRect(getFMX() + margin, getTMY(),
                         getTMX() - margin, getTMY() - BorderWidth);
             }
+            foreach (ITU2DDraw d in Children)
+            {
+                d.draw(x, y);
+            }
+            return true;
+        }
+
+        public void add(ITU2DDraw item)
+        {
+            Children.Add(item);
+        }
+
+        public void add(ITU2DDraw[] items)
+        {
+            Children.AddRange(items);
+        }
+
+        public void setParent(TU2DWindow parent)
+        {
+            parent.add(this);
+        }
+
+        /// <summary>
+        /// One window a row of the tab-separated asset: name, x, y, width, height.
+        /// </summary>
+        public static Dictionary<string, TU2DWindow> readAssetsHash(string path)
+        {
+            Dictionary<string, TU2DWindow> hash = new Dictionary<string, TU2DWindow>();
+            foreach (string[] r in TUAssets.readTSV(path))
+            {
+                hash[r[0]] = new TU2DWindow(TULib.toFloat(r[1]), TULib.toFloat(r[2]), TULib.toFloat(r[3]), TULib.toFloat(r[4]));
+            }
+            return hash;
         }
 
         public float getFBX()

@@ -200,6 +200,22 @@ namespace jp.sytelio.free.tugame
             ClearMask = (GL0._COLOR_BUFFER_BIT | GL0._DEPTH_BUFFER_BIT | GL0._STENCIL_BUFFER_BIT);
         }
 
+        /// <summary>
+        /// Clears each frame to the opaque colour 0xRRGGBB.
+        /// </summary>
+        public void setBackground(int rgb)
+        {
+            setClear(0xFF000000 | (uint)rgb);
+        }
+
+        /// <summary>
+        /// Reads from the assets folder when assets is true, else from the exe folder.
+        /// </summary>
+        public static Bitmap readBMP(string fileName, bool assets)
+        {
+            return assets ? readAssetsBitmap(fileName) : readBitmap(fileName);
+        }
+
         public void setClientSize(int width, int height)
         {
             ClientSize = new Size(width, height);
@@ -334,6 +350,26 @@ namespace jp.sytelio.free.tugame
         }
 
         public virtual void wmLoad()
+        {
+        }
+
+        /// <summary>
+        /// Keys that a TUPanel receives are recorded in TUKey, where TUKeyPad reads them.
+        /// </summary>
+        public virtual void wmKeyDown(Keys code)
+        {
+            TUKey.wmDown((int)code);
+        }
+
+        public virtual void wmKeyUp(Keys code)
+        {
+            TUKey.wmUp((int)code);
+        }
+
+        /// <summary>
+        /// Called from a TUPanel's paint, with the panel's Graphics current.
+        /// </summary>
+        public virtual void wmPaint()
         {
         }
 

@@ -9,11 +9,12 @@ namespace jp.sytelio.free.tugame
         public int m_dx, m_dy, m_dz;
 
         public TUTexture m_tex;
+        public TUPrimitive m_tup = new TUPrimitive();
 
         public TUSprite(string fname)
         {
-            // The texture is bound once at creation. draw only binds it again and issues no
-            // geometry.
+            // The texture is bound once at creation; draw binds it again and draws m_tup at the
+            // sprite's position.
             m_tex = new TUTexture(TUMain.readAssetsBitmap(fname), true);
             m_tex.bind();
         }
@@ -25,6 +26,7 @@ namespace jp.sytelio.free.tugame
         public void draw()
         {
             m_tex.bind();
+            m_tup.draw(m_x, m_y, m_z);
         }
 
         public virtual void onTimer()

@@ -27,7 +27,7 @@ namespace jp.sytelio.free.tugame
             return this;
         }
 
-        public TUView Ortho(TUTexture tut)
+        public TUView Ortho(jp.sytelio.free.tuogl.TUTexture tut)
         {
             return Ortho(tut.Width, tut.Height);
         }
@@ -39,7 +39,7 @@ namespace jp.sytelio.free.tugame
             return this;
         }
 
-        public TUView Perspective(TUTexture tut)
+        public TUView Perspective(jp.sytelio.free.tuogl.TUTexture tut)
         {
             return Perspective(tut.Width, tut.Height);
         }

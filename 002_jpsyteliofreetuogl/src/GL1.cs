@@ -33,6 +33,10 @@ namespace jp.sytelio.free.tuogl
             app.glBindTexture((uint)target, texture);
         }
         
+        public static void BindTexture(int target, int texture) {
+            BindTexture(target, (uint)texture);
+        }
+
         public static void BindTexture(uint texture) {
             BindTexture(GL_TEXTURE_2D, texture);
         }
@@ -370,8 +374,8 @@ namespace jp.sytelio.free.tuogl
             app.glLoadIdentity();
         }
 
-        public static void LookAt(float eyex, float eyey, float eyez, float centerx, 
-                float centery, float centerz, float upx, float upy, float upz) {
+        public static void LookAt(double eyex, double eyey, double eyez, double centerx, 
+                double centery, double centerz, double upx, double upy, double upz) {
             app.gluLookAt(eyex, eyey, eyez, centerx, centery, centerz, upx, upy, upz);
         }
 
@@ -1105,6 +1109,57 @@ namespace jp.sytelio.free.tuogl
         /// </summary>
         public TUBufferEx(int length) : base(length){}
         
+        /// <summary>
+        /// Texture coordinates drawn with this buffer's vertices; null draws none.
+        /// </summary>
+        public TUBufferEx TexCoord;
+
+        public TUBufferEx setTexCoordPointer(TUBufferEx tube) {
+            TexCoord = tube;
+            return this;
+        }
+
+        /// <summary>
+        /// The rectangle of TUPrimitive.createRect3Dy as a 4-vertex triangle strip.
+        /// </summary>
+        public static TUBufferEx createRect3Dy(float x, float y, float z, float sx, float sz) {
+            return toStrip(TUPrimitive.createRect3Dy(x, y, z, sx, sz).Vertex);
+        }
+
+        public static TUBufferEx createRect3Dz(float x, float y, float z, float sx, float sy) {
+            return toStrip(TUPrimitive.createRect3Dz(x, y, z, sx, sy).Vertex);
+        }
+
+        private static TUBufferEx toStrip(TUBufferEx tube) {
+            tube.limitIdx(4 * tube.GLSize);
+            tube.GLMode = GL0.GL_TRIANGLE_STRIP;
+            return tube;
+        }
+
+        /// <summary>
+        /// Draws the vertices in GLMode with TexCoord when set, enabling the client arrays it
+        /// needs and restoring them afterwards.
+        /// </summary>
+        public TUBufferEx draw() {
+            bool outTex = false, outVertex = false;
+            if (TexCoord != null) {
+                if (!GL1.IsEnabled(GL0.GL_TEXTURE_COORD_ARRAY)) {
+                    outTex = true;
+                    GL1.EnableClientState(GL0.GL_TEXTURE_COORD_ARRAY);
+                }
+                TexCoord.TexCoordPointer();
+            }
+            if (!GL1.IsEnabled(GL0.GL_VERTEX_ARRAY)) {
+                outVertex = true;
+                GL1.EnableClientState(GL0.GL_VERTEX_ARRAY);
+            }
+            VertexPointer();
+            DrawArrays();
+            if (outVertex) GL1.DisableClientState(GL0.GL_VERTEX_ARRAY);
+            if (outTex) GL1.DisableClientState(GL0.GL_TEXTURE_COORD_ARRAY);
+            return this;
+        }
+
         public TUBufferEx capacityIdx(int newIdx) {
             capacity(newIdx * sizeType());
             return this;

@@ -1,3 +1,4 @@
+using System;
 using jp.sytelio.free.tuogl.java.nio;
 
 namespace jp.sytelio.free.tuogl
@@ -30,6 +31,14 @@ namespace jp.sytelio.free.tuogl
 		public TUElements(int bsize, int isize)
 		{
 			init(bsize, isize);
+		}
+
+		/// <summary>
+		/// Empty; the record format comes from the first element added.
+		/// </summary>
+		public TUElements()
+		{
+			init(0, 0);
 		}
 
 		public TUElements(TUPrimitive tup)
@@ -88,6 +97,113 @@ namespace jp.sytelio.free.tuogl
 			}
 		}
 
+		public void add(TUElements tue, float x, float y, float z)
+		{
+			add(tue, x, y, z, 0, 0, 0, 1, 1, 1);
+		}
+
+		public void add(TUElements tue, float x, float y, float z, float rx, float ry, float rz)
+		{
+			add(tue, x, y, z, rx, ry, rz, 1, 1, 1);
+		}
+
+		/// <summary>
+		/// Appends tue as the short add does, growing the buffers as needed; the appended vertices
+		/// are scaled, rotated about x, then y, then z (degrees), then moved, and their normals
+		/// turned the same way.
+		/// </summary>
+		public void add(TUElements tue, float x, float y, float z, float rx, float ry, float rz, float sx, float sy, float sz)
+		{
+			if (Buf.GLStride == 0)
+			{
+				GLSizeColor = tue.GLSizeColor;
+				GLSizeVertex = tue.GLSizeVertex;
+				Ind.GLMode = tue.Ind.GLMode;
+				Ind.GLType = tue.Ind.GLType;
+				Buf.GLType = tue.Buf.GLType;
+				Buf.GLStride = tue.Buf.GLStride;
+			}
+			grow(Ind, tue.Ind.length());
+			grow(Buf, tue.Buf.length());
+			int start = Buf.limit();
+			add(tue, (short)0, (short)0, (short)0);
+			float[] v = new float[3];
+			float[] n = new float[3];
+			for (int j = start; j < Buf.limit(); j += Buf.GLStride)
+			{
+				for (int i = 0; i < 3; i++)
+				{
+					v[i] = Buf.getShort(j + i * 2);
+					n[i] = Buf.getByte(j + 3 * 2 + 2 * 2 + i);
+				}
+				v[0] *= sx;
+				v[1] *= sy;
+				v[2] *= sz;
+				rotate(v, rx, ry, rz);
+				rotate(n, rx, ry, rz);
+				Buf.putShort(j, (short)Math.Round(v[0] + x));
+				Buf.putShort(j + 2, (short)Math.Round(v[1] + y));
+				Buf.putShort(j + 4, (short)Math.Round(v[2] + z));
+				for (int i = 0; i < 3; i++)
+				{
+					Buf.putByte(j + 3 * 2 + 2 * 2 + i, (sbyte)Math.Round(n[i]));
+				}
+			}
+		}
+
+		/// <summary>
+		/// Turns v about x, then y, then z by the given degrees.
+		/// </summary>
+		private static void rotate(float[] v, float rx, float ry, float rz)
+		{
+			double a, c, s, t;
+			a = rx * Math.PI / 180; c = Math.Cos(a); s = Math.Sin(a);
+			t = v[1] * c - v[2] * s; v[2] = (float)(v[1] * s + v[2] * c); v[1] = (float)t;
+			a = ry * Math.PI / 180; c = Math.Cos(a); s = Math.Sin(a);
+			t = v[0] * c + v[2] * s; v[2] = (float)(-v[0] * s + v[2] * c); v[0] = (float)t;
+			a = rz * Math.PI / 180; c = Math.Cos(a); s = Math.Sin(a);
+			t = v[0] * c - v[1] * s; v[1] = (float)(v[0] * s + v[1] * c); v[0] = (float)t;
+		}
+
+		/// <summary>
+		/// Makes room for len more bytes after the limit, keeping the limit.
+		/// </summary>
+		private static void grow(TUBufferEx tube, int len)
+		{
+			int limit = tube.limit();
+			if (tube.capacity() < limit + len)
+			{
+				tube.capacity(Math.Max(limit + len, tube.capacity() * 2));
+				tube.limit(limit);
+			}
+		}
+
+		public bool isEmpty()
+		{
+			return Ind.limit() == 0;
+		}
+
+		/// <summary>
+		/// Only empties; the buffers keep their capacity.
+		/// </summary>
+		public void clear()
+		{
+			Buf.position(0).limit(0);
+			Ind.position(0).limit(0);
+		}
+
+		/// <summary>
+		/// Draws moved to x, y, z and turned by angle about the axis, then puts the matrix back.
+		/// </summary>
+		public void draw(float x, float y, float z, float angle, float ax, float ay, float az)
+		{
+			GL1.PushMatrix();
+			GL1.Translatef(x, y, z);
+			GL1.Rotatef(angle, ax, ay, az);
+			draw();
+			GL1.PopMatrix();
+		}
+
 		public void bind()
 		{
 			GLIDA = GL1.GenBuffer();
@@ -144,22 +260,25 @@ namespace jp.sytelio.free.tuogl
 				// a memory pointer.
 				Buf.VertexPointer(GLSizeVertex, GL1.GL_SHORT, 0);
 				Buf.TexCoordPointer(2, GL1.GL_SHORT, 3 * 2);
-				Buf.NormalPointer(GL1.GL_BYTE, 3 * 2 + 2 * 2);
-				Buf.ColorPointer(GLSizeColor, GL1.GL_UNSIGNED_BYTE, 3 * 2 + 2 * 2 + 3);
+				if (TUPrimitive.bNormal) Buf.NormalPointer(GL1.GL_BYTE, 3 * 2 + 2 * 2);
+				if (TUPrimitive.bColor) Buf.ColorPointer(GLSizeColor, GL1.GL_UNSIGNED_BYTE, 3 * 2 + 2 * 2 + 3);
 				GL1.DrawElements(Ind.GLMode, Ind.capacityIdx(), GL1.GL_UNSIGNED_SHORT, 0);
 				GL1.BindBuffer(GL1.GL_ELEMENT_ARRAY_BUFFER, 0);
 				GL1.BindBuffer(GL1.GL_ARRAY_BUFFER, 0);
 			}
 			else
 			{
+				// The position is put back, since add copies from it.
+				int pos = Buf.position();
 				Buf.position(0);
 				Buf.VertexPointer(GLSizeVertex, GL1.GL_SHORT);
 				Buf.position(3 * 2);
 				Buf.TexCoordPointer(2, GL1.GL_SHORT);
 				Buf.position(3 * 2 + 2 * 2);
-				Buf.NormalPointer(GL1.GL_BYTE);
+				if (TUPrimitive.bNormal) Buf.NormalPointer(GL1.GL_BYTE);
 				Buf.position(3 * 2 + 2 * 2 + 3);
-				Buf.ColorPointer(GLSizeColor, GL1.GL_UNSIGNED_BYTE);
+				if (TUPrimitive.bColor) Buf.ColorPointer(GLSizeColor, GL1.GL_UNSIGNED_BYTE);
+				Buf.position(pos);
 				Ind.DrawElements();
 			}
 		}

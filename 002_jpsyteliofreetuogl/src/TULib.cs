@@ -273,6 +273,14 @@ namespace jp.sytelio.free.tuogl
         /// </summary>
         public static int toBytei( uint src, int pos ) { return ( Int32 )( ( src >> ( pos * 8 ) ) & 0xff ); }
 
+        /// <summary>
+        /// Parses a number the same way on every culture.
+        /// </summary>
+        public static float toFloat(string s)
+        {
+            return float.Parse(s.Trim(), System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         public static float toFloat(uint src, int pos)
         {
             // Maps a byte 0..255 onto 0.0..1.0.

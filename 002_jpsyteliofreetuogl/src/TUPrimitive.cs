@@ -14,6 +14,19 @@ namespace jp.sytelio.free.tuogl
 		public TUTexture Texture;
 		public uint ColorARGB;
 		public int ColorRGB;
+		/// <summary>
+		/// Whether TUElements.draw sends normals and per-vertex colours.
+		/// </summary>
+		public static bool bNormal = false;
+		public static bool bColor = true;
+
+		/// <summary>
+		/// The model in the assets folder under name; see TUAssets.readTUPrimitive.
+		/// </summary>
+		public static TUPrimitive readAssets(string name)
+		{
+			return TUAssets.readTUPrimitive(name);
+		}
 
 		public TUPrimitive(float[] src, int size)
 		{
@@ -105,6 +118,7 @@ namespace jp.sytelio.free.tuogl
 			TexCoord.position(pt);
 			Normal.position(pn);
 			Color.position(pc);
+			tube.position(0);
 			return tube;
 		}
 

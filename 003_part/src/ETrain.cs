@@ -3,6 +3,7 @@ using jp.sytelio.free.tuogl;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using TUPrimitive = jp.sytelio.free.tuogl.TUPrimitive;
 internal class ETrain : TURetroGame3D, ITUChoose
 {
     public static readonly int CMD_LINE_LAYING = 1;

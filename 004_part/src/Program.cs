@@ -3,6 +3,8 @@ using jp.sytelio.free.tuogl;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using TUPrimitive = jp.sytelio.free.tugame.TUPrimitive;
+using TUTexture = jp.sytelio.free.tuogl.TUTexture;
 
 /**
  * 俯瞰(アイソメトリック)
@@ -13,7 +15,7 @@ class Sprite : TUSprite {
 	public Sprite(string fname) : base(fname) {
 		m_tup.m_tube = TUBufferEx.createRect3Dy(0, 0, 20, 16, 40);
 		m_tup.m_tube.setTexCoordPointer(
-		new TUBufferEx(new int[] { 0, 1, 1, 1, 0, 0, 1, 0 }, 2));
+		new TUBufferEx(new int[] { 0, 1, 1, 1, 0, 0, 1, 0 }) { GLSize = 2 });
 	}
 }
 
@@ -74,10 +76,6 @@ class test11 : TUGame {
 	public override void onCreated() {
 
 		setClientSize(M_WIDTH * 2, M_HEIGHT * 2);
-		TUGame.setOrtho((float)M_WIDTH, (float)M_HEIGHT);
-		// Eye at (0, -1.732, 1) looks down at the origin from 60 degrees off vertical (tan 60 =
-		// 1.732), with z as the up axis.
-		GL1.LookAt(0, -1.732, 1, 0 ,0, 0, 0, 0, 1);
 
 		TUGame.setTexture2D(true);
 		TUGame.setAlphaTest(true);
@@ -96,13 +94,22 @@ class test11 : TUGame {
 		m_ground = new TUPrimitive();
 		m_ground.m_tube = TUBufferEx.createRect3Dz(0, 0, 0 ,16, 16);
 		m_ground.m_tube.setTexCoordPointer(
-		new TUBufferEx(new int[] { 0, 1, 1, 1, 0, 0, 1, 0 }, 2));
+		new TUBufferEx(new int[] { 0, 1, 1, 1, 0, 0, 1, 0 }) { GLSize = 2 });
 
 		m_block_y = new TUPrimitive();
 		m_block_y.m_tube = TUBufferEx.createRect3Dy(0, 0, 10, 16, 20);
 
 		m_block_z = new TUPrimitive();
 		m_block_z.m_tube = TUBufferEx.createRect3Dz(0, 8, 20, 16, 16);
+	}
+
+	// TUGame.onChanged loads its own ortho on the first paint and after every resize, so the
+	// view is set here, where it hands size changes on.
+	public override void wmChanged(float width, float height) {
+		TUGame.setOrtho((float)M_WIDTH, (float)M_HEIGHT);
+		// Eye at (0, -1.732, 1) looks down at the origin from 60 degrees off vertical (tan 60 =
+		// 1.732), with z as the up axis.
+		GL1.LookAt(0, -1.732, 1, 0 ,0, 0, 0, 0, 1);
 	}
 
 	public override void onTimer() {
