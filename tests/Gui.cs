@@ -37,6 +37,15 @@ static class Gui
 	}
 
 	/// <summary>
+	/// Puts the window at the top left, where the whole of it is on the screen to capture.
+	/// </summary>
+	public static void Home(Form f)
+	{
+		f.StartPosition = FormStartPosition.Manual;
+		f.Location = Point.Empty;
+	}
+
+	/// <summary>
 	/// What the screen shows of the form's client area.
 	/// </summary>
 	public static Bitmap Capture(Form f)

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using jp.sytelio.free.tuogl;
 using jp.sytelio.free.tugame;
 using Xunit;
-using Sprite = jp.sytelio.free.tugame.Sprite;
+using GSprite = jp.sytelio.free.tugame.Sprite;
 using TUPrimitive = jp.sytelio.free.tugame.TUPrimitive;
 using TUTexture = jp.sytelio.free.tuogl.TUTexture;
 
@@ -18,13 +18,13 @@ class PanelGame : TUGame
 {
 	public TUPanel Panel;
 	public TUImageMap Map = new TUImageMap(4, 4);
-	public Sprite Player;
+	public GSprite Player;
 
 	public override void wmCreated()
 	{
 		Map.set(new TUImageChip("ground.png", 8, 8));
 		Map.set(new short[] { 0, 1, 2, 3 });
-		Player = new Sprite("syobon.png");
+		Player = new GSprite("syobon.png");
 		Player.m_x = 16;
 		Player.m_y = 16;
 		Panel = new TUPanel(this, 64, 64);
@@ -71,6 +71,12 @@ public class TugameTests
 		int m_frames;
 
 		public bool choose(object obj) { Chosen = obj; return true; }
+
+		public override void wmLoad()
+		{
+			base.wmLoad();
+			Gui.Home(this);
+		}
 
 		public override void wmCreated()
 		{
@@ -334,7 +340,7 @@ public class TugameTests
 		map.set(new short[] { 0, 1, 2, 3, 4, 5, 6, 7 });
 		Assert.Equal(5, map.getTypei(2, 1));
 		Assert.Equal(4, map.getTypef(5, 7.9f));
-		Sprite s = new Sprite(new TUImage(new Bitmap(2, 2))) { m_x = 9, m_y = 1 };
+		GSprite s = new GSprite(new TUImage(new Bitmap(2, 2))) { m_x = 9, m_y = 1 };
 		Assert.Equal(2, map.getType(s));
 		map.set(new short[] { 7 });
 		Assert.Equal(7, map.getTypei(0, 0));
@@ -363,13 +369,13 @@ public class TugameTests
 	[Fact]
 	public void SpritesCollideWhenBoxesTouch()
 	{
-		Sprite a = new Sprite(new TUImage(new Bitmap(10, 10)));
-		Sprite b = new Sprite(new TUImage(new Bitmap(10, 10))) { m_x = 10 };
+		GSprite a = new GSprite(new TUImage(new Bitmap(10, 10)));
+		GSprite b = new GSprite(new TUImage(new Bitmap(10, 10))) { m_x = 10 };
 		Assert.True(a.isCollision(b));
 		b.m_x = 10.5f;
 		Assert.False(a.isCollision(b));
 		b.setCollision(12, 12);
 		Assert.True(a.isCollision(b));
-		Assert.False(Sprite.isCollision(0, 0, 2, 2, 0, 3, 2, 2));
+		Assert.False(GSprite.isCollision(0, 0, 2, 2, 0, 3, 2, 2));
 	}
 }

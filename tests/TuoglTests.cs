@@ -18,6 +18,8 @@ public class TuoglTests
 		public TUString Label;
 		public TUElements Built;
 
+		public override void onLoad() { Gui.Home(this); }
+
 		public override void onCreated() { setFrameRate(30); }
 
 		public override void onChanged(int width, int height)
