@@ -14,10 +14,9 @@ using TUPrimitive = jp.sytelio.free.tuogl.TUPrimitive;
 /// </summary>
 class Play : ETrain
 {
-	public static List<Action<Play>> Steps;
+	public static Stepper<Play> Steps;
 	public int Frames;
-	public Exception Error;
-	int m_step, m_drawn = -1;
+	Stepper<Play> m_steps = Steps;
 
 	public static readonly int P1X = 150, P1Y = 380, P2X = 850, P2Y = 400;
 
@@ -40,10 +39,9 @@ class Play : ETrain
 		Get<TU2DDate>("mDT").mTUS = null;
 		Train.Obj.Clear();
 		Station.mObj.Clear();
-		Steps = steps.ToList();
-		Play p = new Play();
-		if (p.Error != null) throw new Exception("step failed", p.Error);
-		Assert.Equal(Steps.Count, p.m_step);
+		Steps = new Stepper<Play>(steps);
+		Gui.Done(new Play());
+		Steps.Check();
 	}
 
 	public static void Set(string name, object value)
@@ -73,24 +71,7 @@ class Play : ETrain
 	public override void wmTimer()
 	{
 		base.wmTimer();
-		// Frames go on while the clock is stopped, which draws nothing new.
-		Invalidate();
-		if (Error != null || Frames == m_drawn) return;
-		m_drawn = Frames;
-		if (m_step == Steps.Count)
-		{
-			Close();
-			return;
-		}
-		try
-		{
-			Steps[m_step++](this);
-		}
-		catch (Exception e)
-		{
-			Error = e;
-			Close();
-		}
+		m_steps.Tick(this, Frames);
 	}
 
 	/// <summary>

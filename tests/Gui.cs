@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using jp.sytelio.free.tuogl;
@@ -34,6 +37,15 @@ static class Gui
 		TUGame.MouseMove.Clear();
 		TUGame.OrthoMag = 1;
 		TUGame.ClearMask = 0;
+	}
+
+	/// <summary>
+	/// A closed window's frame timer would go on ticking in this process; it is stopped.
+	/// </summary>
+	public static T Done<T>(T w) where T : TUMain
+	{
+		((Timer)typeof(TUMain).GetField("m_timer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(w)).Stop();
+		return w;
 	}
 
 	/// <summary>
@@ -92,5 +104,51 @@ static class Gui
 	public static object Get(object o, string name)
 	{
 		return o.GetType().BaseType.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+	}
+}
+
+/// <summary>
+/// A game's test steps, one a timer tick once a frame has been drawn since the step before; the
+/// window closes after the last step or the first that fails.
+/// </summary>
+class Stepper<T> where T : Form
+{
+	public List<Action<T>> Steps;
+	public Exception Error;
+	public int Done;
+	int m_drawn = -1;
+
+	public Stepper(Action<T>[] steps)
+	{
+		Steps = steps.ToList();
+	}
+
+	public void Tick(T form, int frames)
+	{
+		if (form.IsDisposed) return;
+		// Frames go on while the game itself draws nothing new.
+		form.Invalidate();
+		if (Error != null || frames == m_drawn) return;
+		m_drawn = frames;
+		if (Done == Steps.Count)
+		{
+			form.Close();
+			return;
+		}
+		try
+		{
+			Steps[Done++](form);
+		}
+		catch (Exception e)
+		{
+			Error = e;
+			form.Close();
+		}
+	}
+
+	public void Check()
+	{
+		if (Error != null) throw new Exception("step failed", Error);
+		Assert.Equal(Steps.Count, Done);
 	}
 }

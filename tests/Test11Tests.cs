@@ -11,17 +11,16 @@ using Xunit;
 /// </summary>
 class Arcade : test11
 {
-	public static List<Action<Arcade>> Steps;
-	public Exception Error;
-	int m_step, m_frames, m_drawn = -1;
+	public static Stepper<Arcade> Steps;
+	int m_frames;
+	Stepper<Arcade> m_steps = Steps;
 
 	public static Arcade Run(params Action<Arcade>[] steps)
 	{
 		Gui.Reset();
-		Steps = steps.ToList();
-		Arcade a = new Arcade();
-		if (a.Error != null) throw new Exception("step failed", a.Error);
-		Assert.Equal(Steps.Count, a.m_step);
+		Steps = new Stepper<Arcade>(steps);
+		Arcade a = Gui.Done(new Arcade());
+		Steps.Check();
 		return a;
 	}
 
@@ -49,24 +48,7 @@ class Arcade : test11
 	public override void onTimer()
 	{
 		base.onTimer();
-		// Frames go on after the game is over, which draws nothing new.
-		Invalidate();
-		if (Error != null || m_frames == m_drawn) return;
-		m_drawn = m_frames;
-		if (m_step == Steps.Count)
-		{
-			Close();
-			return;
-		}
-		try
-		{
-			Steps[m_step++](this);
-		}
-		catch (Exception e)
-		{
-			Error = e;
-			Close();
-		}
+		m_steps.Tick(this, m_frames);
 	}
 }
 

@@ -143,7 +143,7 @@ public class TugameTests
 	public void RetroGameDrawsWindowsMenuAndSpriteAndClicksButtons()
 	{
 		Gui.Reset();
-		RetroWindow w = new RetroWindow();
+		RetroWindow w = Gui.Done(new RetroWindow());
 		Assert.Equal(128f, w.W);
 		Assert.Equal(72f, w.H);
 		Assert.Same(w.Menu.mTU2DB[0], w.Chosen);
@@ -183,7 +183,7 @@ public class TugameTests
 			}
 		};
 		t.Start();
-		new PanelGame();
+		Gui.Done(new PanelGame());
 		Assert.True(game.Player.m_x > 16);
 		Assert.Equal(16, game.Player.m_y);
 		int x = (int)game.Player.m_x;

@@ -76,7 +76,7 @@ public class TuoglTests
 	public void WindowDrawsRectTextAndStringAndTicks()
 	{
 		Gui.Reset();
-		DrawWindow w = new DrawWindow();
+		DrawWindow w = Gui.Done(new DrawWindow());
 		Assert.True(w.Ticks > 5);
 		Assert.Equal(0xFFFF0000, w.Rect);
 		Assert.True(Has(w.Text, (r, g, b) => g > 200 && r < 60 && b < 60));
