@@ -19,6 +19,10 @@ class Play : ETrain
 	Stepper<Play> m_steps = Steps;
 
 	public static readonly int P1X = 150, P1Y = 380, P2X = 850, P2Y = 400;
+	/// <summary>
+	/// Where RUN TRAIN lies while the menu is open, and where the title's Start was shown.
+	/// </summary>
+	public static readonly int RunX = 384, RunY = 289, TitleX = 512, TitleY = 392;
 
 	public static void Run(params Action<Play>[] steps)
 	{
@@ -177,12 +181,12 @@ public class ETrainTests
 		Point c = Point.Empty;
 		float pos = 0;
 		Play.Run(Play.Start,
-			p => p.Move(Play.P1X, Play.P1Y),
+			p => p.Move(Play.RunX, Play.RunY),
 			p => { c = Play.Cell(); Rail(c.X - 6, c.Y, c.X + 6, c.Y); },
 			p => p.onMouseClickR(600, 300),
 			p => p.Button("Menu", 2),
 			p => p.Click(),
-			p => { Assert.Single(Train.Obj); pos = Train.Obj[0].Position[0]; },
+			p => { Assert.Single(Train.Obj); Assert.Equal(ETrain.CMD_TRAIN_DEPLOY, Play.Get<int>("Command")); pos = Train.Obj[0].Position[0]; },
 			p => Assert.NotEqual(pos, Train.Obj[0].Position[0]),
 			p => p.onMouseClickR(600, 300),
 			p => p.onMouseClickR(600, 300),
@@ -195,7 +199,7 @@ public class ETrainTests
 	{
 		Point c = Point.Empty;
 		Play.Run(Play.Start,
-			p => p.Move(Play.P1X, Play.P1Y),
+			p => p.Move(Play.TitleX, Play.TitleY),
 			p => { c = Play.Cell(); Rail(c.X - 6, c.Y + 1, c.X + 6, c.Y + 1); },
 			p => p.onMouseClickR(600, 300),
 			p => p.Button("Menu", 3),

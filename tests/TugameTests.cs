@@ -273,6 +273,21 @@ public class TugameTests
 		Assert.False(b.wmMouseClickL(null, 12, 8));
 		b.Enable = false;
 		Assert.False(b.draw(0, 0));
+
+		TU2DMenu m = new TU2DMenu(1, 1);
+		m.setChoose(c);
+		TU2DButton mb = new TU2DButton(0, 0, 10, 10);
+		m.set(0, mb);
+		m.setParent(w);
+		c.Answer = true;
+		TUMain.MouseL = true;
+		TUGame.MouseXf = TUGame.MouseYf = 0;
+		Assert.False(mb.wmMouseClickL(null, 0, 0));
+		Assert.False(mb.isDown());
+		w.Enable = true;
+		Assert.True(mb.isDown());
+		Assert.True(mb.wmMouseClickL(null, 0, 0));
+		TUMain.MouseL = false;
 	}
 
 	[Fact]

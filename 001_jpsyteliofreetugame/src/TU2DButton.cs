@@ -21,9 +21,9 @@ namespace jp.sytelio.free.tugame
 		}
 		public virtual bool wmMouseClickL(object obj, float x, float y)
 		{
-			// Short-circuit order matters: no chooser means no hit test, and the chooser is only
-			// asked when the point lies inside the border.
-			return Choose != null && isBorder(x, y) && Choose.choose(this);
+			// Short-circuit order matters: no chooser or a hidden button means no hit test, and the
+			// chooser is only asked when the point lies inside the border.
+			return Choose != null && isShown() && isBorder(x, y) && Choose.choose(this);
 		}
 		public override bool draw(float x, float y)
 		{
@@ -49,13 +49,14 @@ namespace jp.sytelio.free.tugame
 		}
 		public bool isDown()
 		{
-			// Held down only while the left button is pressed and the cursor is inside the border.
-			return jp.sytelio.free.tuogl.TUMain.MouseL && isBorder(TUGame.MouseXf, TUGame.MouseYf);
+			// Held down only while the button is shown, the left button is pressed and the cursor is
+			// inside the border.
+			return isShown() && jp.sytelio.free.tuogl.TUMain.MouseL && isBorder(TUGame.MouseXf, TUGame.MouseYf);
 		}
 		protected void init()
 		{
 			// Registration happens in every constructor, so each button stays in the click list
-			// and receives every left click.
+			// and receives every left click; a hidden one lets it pass.
 			TUGame.MouseClickL.Add((ITUMouseClickL)this);
 			// Alpha 0xaa over black gives the translucent dark look.
 			ARGB = 0xaa000000u;

@@ -12,6 +12,10 @@ namespace jp.sytelio.free.tugame
         /// Items drawn in order after the fill and the border, at the window's offset.
         /// </summary>
         public List<ITU2DDraw> Children = new List<ITU2DDraw>();
+        /// <summary>
+        /// The window setParent added this one to, or null.
+        /// </summary>
+        public TU2DWindow Parent;
 
         public TU2DWindow() : this(0, 0, 0, 0)
         {
@@ -62,7 +66,16 @@ namespace jp.sytelio.free.tugame
 
         public void setParent(TU2DWindow parent)
         {
+            Parent = parent;
             parent.add(this);
+        }
+
+        /// <summary>
+        /// Shown only while this window and every parent above it are enabled.
+        /// </summary>
+        public bool isShown()
+        {
+            return Enable && (Parent == null || Parent.isShown());
         }
 
         /// <summary>
