@@ -63,6 +63,7 @@ public class TugameTests
 		public Dictionary<string, TU2DWindow> Wnd;
 		public TU2DMenu Menu = new TU2DMenu(2, 3);
 		public TUSprite Sprite;
+		public TU2DButton Plain;
 		public object Chosen;
 		public bool TitleDrawn = true;
 		public float W, H;
@@ -89,6 +90,7 @@ public class TugameTests
 			Wnd["Title"].Enable = false;
 			add(Wnd["Title"]);
 			add(Wnd["Menu"]);
+			Plain = new TU2DButton(45, 20, 10, 10) { BorderWidth = 1 };
 			Sprite = new TUSprite("ground.png");
 			Sprite.m_x = 50;
 			Sprite.m_y = -20;
@@ -101,6 +103,7 @@ public class TugameTests
 		{
 			base.wmDraw();
 			TitleDrawn = Wnd["Title"].draw();
+			Plain.draw(5, 0);
 			setTexture2D(true);
 			Sprite.draw();
 			setTexture2D(false);
@@ -153,6 +156,9 @@ public class TugameTests
 		Assert.True((Gui.At(w.Shot, 0, -6) & 0xFF) < 0x40);
 		Assert.Equal(0xFF808080u, Gui.At(w.Shot, -45, 25));
 		Assert.Equal(0xFF3C8C3Cu, Gui.At(w.Shot, 50, -20));
+		// A button without captions, drawn 5 to the right, has its border moved with its fill.
+		Assert.Equal(0xFFFFFFFFu, Gui.At(w.Shot, 45.5f, 20));
+		Assert.Equal(0xFF808080u, Gui.At(w.Shot, 40.5f, 20));
 		Assert.Equal(0.25, w.Proj[0], 6);
 		Assert.Equal(0.25, w.Ortho[0], 6);
 		Assert.Equal(-5.0, w.View[14], 6);
@@ -161,6 +167,8 @@ public class TugameTests
 	[Fact]
 	public void PanelShowsMapAndSpriteMovedByArrowKeys()
 	{
+		Bitmap dpi = new Bitmap(1, 1);
+		dpi.SetResolution(1, 1);
 		Gui.Reset();
 		Bitmap shot = null;
 		PanelGame game = null;
@@ -175,6 +183,8 @@ public class TugameTests
 			if (ticks == 12) game.wmKeyUp(Keys.Right);
 			if (ticks == 16)
 			{
+				// After its paint events the panel still reads the window's DPI.
+				game.Panel.clearResolution(dpi);
 				shot = new Bitmap(64, 64);
 				game.Panel.DrawToBitmap(shot, new Rectangle(0, 0, 64, 64));
 				t.Stop();
@@ -189,6 +199,7 @@ public class TugameTests
 		int x = (int)game.Player.m_x;
 		Assert.Equal(Color.FromArgb(0xF0, 0xD0, 0x40), shot.GetPixel(x, 16));
 		Assert.Equal(Color.FromArgb(0x3C, 0x8C, 0x3C), shot.GetPixel(2, 2));
+		Assert.True(dpi.HorizontalResolution > 1);
 	}
 
 	[Fact]
@@ -203,6 +214,8 @@ public class TugameTests
 		Assert.Equal(" 3.25", ca.toString());
 		ca.setd(-1.5, 2, 1, ' ', 4);
 		Assert.Equal("-1.55", ca.toString());
+		ca.setd(0.29, 2, 2, ' ', 5);
+		Assert.Equal(" 0.29", ca.toString());
 		Assert.Equal(5, ca.Size);
 		ca.set("aあ");
 		Assert.Equal(3, ca.Size);
@@ -230,6 +243,10 @@ public class TugameTests
 		Assert.Equal(0x1234, db.get(1, 0));
 		Assert.Equal(9, db.get(0, 1));
 		db.add(1, 0, 0xFFFF);
+		Assert.Equal(0x1233, db.get(1, 0));
+		// A one-byte column takes only its own byte.
+		db.add(0, 0, 1);
+		Assert.Equal(6, db.get(0, 0));
 		Assert.Equal(0x1233, db.get(1, 0));
 		Assert.Equal("あ", db.gets(2, 0));
 		Assert.Equal("ABCD", new string(db.getca(2, 1)));

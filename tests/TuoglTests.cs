@@ -17,6 +17,9 @@ public class TuoglTests
 		public uint[] Text, Str;
 		public TUString Label;
 		public TUElements Built;
+		public double[] TexMatrix;
+		public System.Diagnostics.Stopwatch Restart;
+		public long Stall = -1;
 
 		public override void onLoad() { Gui.Home(this); }
 
@@ -49,6 +52,17 @@ public class TuoglTests
 				Built = Label.mTUE;
 			}
 			Label.draw();
+			if (TexMatrix == null)
+			{
+				// Texel texcoords scale the texture matrix only while their own primitive draws.
+				TUPrimitive tp = new TUPrimitive(new short[] { 200, 0, 0, 210, 0, 0, 200, 10, 0 }, 3);
+				tp.TexCoord = new TUBufferEx(new short[6], GL0.GL_SHORT) { GLSize = 2 };
+				tp.Texture = new TUTexture(new System.Drawing.Bitmap(4, 4));
+				GL1.Enable(GL0.GL_TEXTURE_2D);
+				tp.draw();
+				GL1.Disable(GL0.GL_TEXTURE_2D);
+				TexMatrix = GL1.GetDoublev(0x0BA8, 16);
+			}
 			Frames++;
 		}
 
@@ -62,6 +76,16 @@ public class TuoglTests
 				Rect = Gui.Pixel(bmp, 25, 25);
 				Text = Gui.Pixels(bmp, 60, 16, 48, 24);
 				Str = Gui.Pixels(bmp, 120, 16, 48, 24);
+			}
+			// A new rate after many frames keeps the ticks coming at that rate.
+			if (Ticks == 30)
+			{
+				setFrameRate(30);
+				Restart = System.Diagnostics.Stopwatch.StartNew();
+			}
+			if (Ticks == 32)
+			{
+				Stall = Restart.ElapsedMilliseconds;
 				Close();
 			}
 		}
@@ -77,12 +101,13 @@ public class TuoglTests
 	{
 		Gui.Reset();
 		DrawWindow w = Gui.Done(new DrawWindow());
-		Assert.True(w.Ticks > 5);
+		Assert.InRange(w.Stall, 0, 500);
 		Assert.Equal(0xFFFF0000, w.Rect);
 		Assert.True(Has(w.Text, (r, g, b) => g > 200 && r < 60 && b < 60));
 		Assert.False(Has(w.Text, (r, g, b) => b > 100));
 		Assert.True(Has(w.Str, (r, g, b) => b > 200 && r < 60 && g < 60));
 		Assert.Same(w.Built, w.Label.mTUE);
+		Assert.Equal(1.0, w.TexMatrix[0]);
 	}
 
 	[Fact]
@@ -185,10 +210,15 @@ public class TuoglTests
 
 	static TUElements Quad()
 	{
-		TUPrimitive tup = new TUPrimitive(new short[] { 0, 0, 0, 10, 0, 0, 0, 10, 0, 0, 10, 0, 10, 0, 0, 10, 10, 0 }, 3);
-		tup.Color = new TUBufferEx(new byte[24], GL0.GL_UNSIGNED_BYTE);
+		return Elements(new short[] { 0, 0, 0, 10, 0, 0, 0, 10, 0, 0, 10, 0, 10, 0, 0, 10, 10, 0 });
+	}
+
+	static TUElements Elements(short[] v)
+	{
+		TUPrimitive tup = new TUPrimitive(v, 3);
+		tup.Color = new TUBufferEx(new byte[v.Length / 3 * 4], GL0.GL_UNSIGNED_BYTE);
 		tup.Color.GLSize = 4;
-		tup.TexCoord = new TUBufferEx(new short[12], GL0.GL_SHORT);
+		tup.TexCoord = new TUBufferEx(new short[v.Length / 3 * 2], GL0.GL_SHORT);
 		tup.TexCoord.GLSize = 2;
 		tup.createNormalPlane(GL0.GL_BYTE);
 		return new TUElements(tup);
@@ -210,5 +240,20 @@ public class TuoglTests
 		Assert.Equal(110, all.Buf.getShort(7 * 18));
 		Assert.Equal(15, all.Buf.getShort(7 * 18 + 2));
 		Assert.Equal(1, all.Buf.getShort(7 * 18 + 4));
+		// Indices rebased by add keep pointing at their own records.
+		string[] before = Enumerable.Range(0, 12).Select(i => Record(all, i)).ToArray();
+		all.eraseOverlap();
+		Assert.Equal(before, Enumerable.Range(0, 12).Select(i => Record(all, i)).ToArray());
+
+		// More vertices than a short index counts still build, their indices wrapping.
+		System.Threading.Tasks.Task<TUElements> big = System.Threading.Tasks.Task.Run(() => Elements(new short[65538 * 3]));
+		Assert.True(big.Wait(20000));
+		Assert.Equal(1f, big.Result.Ind.toFloat(65537));
+	}
+
+	static string Record(TUElements e, int i)
+	{
+		int r = (int)e.Ind.toFloat(i) * e.Buf.GLStride;
+		return string.Join(",", Enumerable.Range(r, e.Buf.GLStride).Select(e.Buf.getByte));
 	}
 }

@@ -28,8 +28,9 @@ namespace jp.sytelio.free.tugame
 		public override bool draw(float x, float y)
 		{
 			if (!base.draw(x, y)) return false;
-			CA0.draw(x, y);
-			CA1.draw(x, y);
+			// The four-argument constructor makes a button without captions.
+			if (CA0 != null) CA0.draw(x, y);
+			if (CA1 != null) CA1.draw(x, y);
 			return true;
 		}
 

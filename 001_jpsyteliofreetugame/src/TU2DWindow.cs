@@ -30,22 +30,22 @@ namespace jp.sytelio.free.tugame
 
         public override bool draw(float x, float y)
         {
-            // The fill is drawn first, then the four border strips on top of it. The border
-            // ignores the x and y offset.
+            // The fill is drawn first, then the four border strips on top of it, both moved by the
+            // x and y offset.
             if (!base.draw(x, y)) return false;
             if (BorderWidth != 0)
             {
                 // The strips are inset by half the margin at their ends so the corners meet.
                 float margin = Margin / 2;
                 TUMain.setColor(BorderColor);
-                TUMain.fillRect(getFMX(), getFMY() + margin,
-                        getFMX() + BorderWidth, getTMY() - margin);
-                TUMain.fillRect(getTMX(), getFMY() + margin,
-                        getTMX() - BorderWidth, getTMY() - margin);
-                TUMain.fillRect(getFMX() + margin, getFMY(),
-                        getTMX() - margin, getFMY() + BorderWidth);
-                TUMain.fillRect(getFMX() + margin, getTMY(),
-                        getTMX() - margin, getTMY() - BorderWidth);
+                TUMain.fillRect(getFMX() + x, getFMY() + margin + y,
+                        getFMX() + BorderWidth + x, getTMY() - margin + y);
+                TUMain.fillRect(getTMX() + x, getFMY() + margin + y,
+                        getTMX() - BorderWidth + x, getTMY() - margin + y);
+                TUMain.fillRect(getFMX() + margin + x, getFMY() + y,
+                        getTMX() - margin + x, getFMY() + BorderWidth + y);
+                TUMain.fillRect(getFMX() + margin + x, getTMY() + y,
+                        getTMX() - margin + x, getTMY() - BorderWidth + y);
             }
             foreach (ITU2DDraw d in Children)
             {

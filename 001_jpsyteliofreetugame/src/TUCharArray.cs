@@ -128,7 +128,8 @@ namespace jp.sytelio.free.tugame
     	    set(val < 0 ? (ulong)(-val) : (ulong)val, sei, wc, pos - syou - 1, val < 0);
     	    CharArray[pos - syou - 1] = '.';
     	    int ju = (int)Math.Pow(10, syou);
-            set((long)(((int)(((val < 0) ? -val : val) * ju)) % ju), syou, '0', pos);
+            // Taken as decimal, so a fraction such as .29 keeps its digits before it is truncated.
+            set((long)((decimal)((val < 0) ? -val : val) * ju) % ju, syou, '0', pos);
         }
 
         public string toString() {

@@ -24,7 +24,7 @@ namespace jp.sytelio.free.tugame
         }
 
         /// <summary>
-        /// The sum is stored as ushort, so it wraps modulo 65536.
+        /// The sum is stored in the column's width, so it wraps modulo 256 or 65536.
         /// </summary>
         public void add(int clm, int row, int val) {
     	    set(clm, row, (ushort)(get(clm, row) + val));
@@ -84,7 +84,9 @@ namespace jp.sytelio.free.tugame
         }
 
         public void set(int clm, int row, ushort val) {
-    	    TULib.setUShort(Bin, getAdr(clm, row), val);
+    	    // One-byte columns take the low byte alone, as get reads them.
+    	    if (Clm[clm] == 1) Bin[getAdr(clm, row)] = (byte)val;
+    	    else TULib.setUShort(Bin, getAdr(clm, row), val);
         }
 
         public void setClm(int[] clm) {

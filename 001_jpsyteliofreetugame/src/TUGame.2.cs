@@ -489,7 +489,7 @@ public class TUPanel : Form
 	protected override void OnPaint(PaintEventArgs e)
 	{
 		// The Graphics is kept so that the draw methods called from wmPaint can use it. It belongs
-		// to the paint event.
+		// to the paint event, which disposes it, so it is dropped once wmPaint returns.
 		m_g = e.Graphics;
 
 		// スケールが設定されている時だけ変換する (0だと何も表示されない)
@@ -502,6 +502,7 @@ public class TUPanel : Form
 		}
 
 		m_tug.wmPaint();
+		m_g = null;
 	}
 
 	// DPIを合わせるメソッド m_gは 今のDC と同じ
@@ -565,7 +566,8 @@ public class TUPanel : Form
 	// 描画色
 	public void setColor(int rgb)
 	{
-		// A new brush is made on each call, and the previous one is not kept.
+		// A new brush is made on each call, and the previous one is disposed.
+		if (m_sb != null) m_sb.Dispose();
 		m_sb = new SolidBrush(getColorRGB(rgb)); 
 	}
 

@@ -48,10 +48,10 @@ namespace jp.sytelio.free.tuogl
 
 			Buf = tup.createInterleave();
 			// Starts with identity indices 0..n-1; eraseOverlap later shares equal records. Vertex
-			// counts above 65535 cannot be indexed.
+			// counts above 65535 cannot be indexed: their indices wrap.
 			Ind = new TUBufferEx(tup.Vertex.count(), GL1.GL_UNSIGNED_SHORT);
 			Ind.GLMode = tup.Vertex.GLMode;
-			for (ushort i = 0; i < Ind.limitIdx(); i++)
+			for (int i = 0; i < Ind.limitIdx(); i++)
 			{
 				Ind.setCast(i, i);
 			}
@@ -312,9 +312,9 @@ namespace jp.sytelio.free.tuogl
 			Buf = tube;	// Bufを上書き
 			for (i = 0; i < Ind.lengthIdx(); i++)
 			{
-				// Searched against the compacted Buf, so each index gets the new position of its
-				// record.
-				Ind.setCast(i, search(backup, i * Buf.GLStride));
+				// The record each index points at is searched for in the compacted Buf, so the index
+				// gets that record's new position.
+				Ind.setCast(i, search(backup, (int)Ind.toFloat(i) * Buf.GLStride));
 			}
 		}
 

@@ -332,10 +332,12 @@ namespace jp.sytelio.free.tuogl
 
 		public float drawMatrix(char wc, float x, float y, float f)
 		{
+			bool alreadyInit = checkInit();
 			pushMatrix();
 			float r;
 			r = draw(wc, x, y, f, f);
 			popMatrix();
+			if (!alreadyInit) GL1.Disable(GL1.GL_TEXTURE_2D);
 			return r;
 		}
 
@@ -359,6 +361,7 @@ namespace jp.sytelio.free.tuogl
 		{
 			sFontSize = fontsize;
 			iTexSize = texsize;
+			if (font != null) font.Dispose();
 			font = new Font("MS Gothic", fontsize, GraphicsUnit.Pixel);
 			wca = new char[size()];
 			m_fa = new float[size()];

@@ -215,7 +215,7 @@ namespace jp.sytelio.free.tuogl
             else if ( typeof( T ) == typeof( UInt32 ) ) {
                 t = ( T )( object )Convert.ToUInt32( s.Trim(), radix );
             }
-            else return ( T )((object)0);
+            else return default( T );
             return t;
         }
 
@@ -379,7 +379,7 @@ namespace jp.sytelio.free.tuogl
 
         //********************
         // Graphics.DrawString() 同様の機能が実装できない
-        public static void drawText(Bitmap bmp, string text, Font font, int x, int y, Color clr) { drawText( Graphics.FromImage( bmp ), text, font, x, y, clr ); }
+        public static void drawText(Bitmap bmp, string text, Font font, int x, int y, Color clr) { using ( Graphics g = Graphics.FromImage( bmp ) ) drawText( g, text, font, x, y, clr ); }
         public static void drawText(IDeviceContext dc, string text, Font font, int x, int y, Color clr) {
             Point pt = new Point( x, y );
             drawText( dc, text, font, pt, clr );

@@ -244,8 +244,9 @@ namespace jp.sytelio.free.tuogl
 				this.m_timer.Tick += new EventHandler(this.eventProcessor);
 			}
 			// Frame deadlines are measured from this instant; calling again restarts the count
-			// from the current m_iTimerCount.
+			// from zero.
 			this.m_lTimerStart = TUMain.currentTimeMillis();
+			this.m_iTimerCount = 0;
 			// First tick comes as soon as possible; timer() then works out the real delay.
 			this.m_timer.Interval = 1;
 			this.m_timer.Start();

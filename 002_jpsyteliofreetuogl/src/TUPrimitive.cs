@@ -288,7 +288,7 @@ namespace jp.sytelio.free.tuogl
 		 */
 		public void draw()
 		{
-			bool outVertex = false, outNormal = false, outTex = false, outColor = false;
+			bool outVertex = false, outNormal = false, outTex = false, outColor = false, outTexMatrix = false;
 
 			outColor = outTex = outNormal = outVertex = false;
 
@@ -316,10 +316,13 @@ namespace jp.sytelio.free.tuogl
 				if (Texture != null)
 				{
 					// Integer texcoords are texel units: scaling by 1/size maps them to 0..1, and
-					// the half-texel shift samples texel centres.
+					// the half-texel shift samples texel centres. The texture matrix is put back
+					// after drawing.
 					if (TexCoord.GLType != GL1.GL_FLOAT)
 					{
+						outTexMatrix = true;
 						GL1.MatrixMode(GL1.GL_TEXTURE);
+						GL1.PushMatrix();
 						GL1.LoadIdentity();
 						GL1.Translatef((float)(0.5 / Texture.Width), (float)(0.5 / Texture.Height), 0f);
 						GL1.Scalef((float)(1.0 / Texture.Width), (float)(1.0 / Texture.Height), 1f);
@@ -351,6 +354,12 @@ namespace jp.sytelio.free.tuogl
 			if (outNormal) GL1.DisableClientState(GL1.GL_NORMAL_ARRAY);
 			if (outTex) GL1.DisableClientState(GL1.GL_TEXTURE_COORD_ARRAY);
 			if (outColor) GL1.DisableClientState(GL1.GL_COLOR_ARRAY);
+			if (outTexMatrix)
+			{
+				GL1.MatrixMode(GL1.GL_TEXTURE);
+				GL1.PopMatrix();
+				GL1.MatrixMode(GL1.GL_MODELVIEW);
+			}
 		}
 	}
 }
