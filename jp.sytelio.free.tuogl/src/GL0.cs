@@ -384,11 +384,11 @@ public static float[] toFloatArray(uint argb, float intensity) {
 #region gl.ver.cs
 
 public static unsafe void DeleteTextures(int n, uint* textures) {
-	Module1.glDeleteTextures(n, textures);
+	Win32.glDeleteTextures(n, textures);
 }
 
 public static unsafe void DeleteTextures(int n, int* textures) {
-	Module1.glDeleteTextures(n, (uint*)textures);
+	Win32.glDeleteTextures(n, (uint*)textures);
 }
 
 #endregion
@@ -414,9 +414,9 @@ public static unsafe void init(
 	HDC__* hDC;
 	// ToInt32 throws OverflowException for a handle too large for 32 bits.
 	HWND__ *hWnd= (HWND__*)ipHWnd.ToInt32();
-	hDC= Module1.GetDC(hWnd);
+	hDC= Win32.GetDC(hWnd);
 	s_hGLRC= createContext(hDC, pfd);
-	Module1.ReleaseDC(hWnd, hDC);
+	Win32.ReleaseDC(hWnd, hDC);
 }
 
 /// <summary>
@@ -426,8 +426,8 @@ public static void init(IntPtr ipHWnd) {
 	tagPIXELFORMATDESCRIPTOR pfd= new tagPIXELFORMATDESCRIPTOR();
 	pfd.nSize= (ushort)System.Runtime.InteropServices.Marshal.SizeOf(typeof(tagPIXELFORMATDESCRIPTOR));
 	pfd.nVersion= 1;
-	pfd.dwFlags= Module1.PFD_DRAW_TO_WINDOW | Module1.PFD_SUPPORT_OPENGL | Module1.PFD_DOUBLEBUFFER;
-	pfd.iPixelType= Module1.PFD_TYPE_RGBA;
+	pfd.dwFlags= Win32.PFD_DRAW_TO_WINDOW | Win32.PFD_SUPPORT_OPENGL | Win32.PFD_DOUBLEBUFFER;
+	pfd.iPixelType= Win32.PFD_TYPE_RGBA;
 	pfd.cColorBits= 32;
 	pfd.cDepthBits= 24;
 	pfd.cStencilBits= 8;
@@ -439,16 +439,16 @@ public static void init(IntPtr ipHWnd) {
 /// rendering context for it; returns null when no format fits.
 /// </summary>
 public static unsafe HGLRC__* createContext(HDC__* hDC, tagPIXELFORMATDESCRIPTOR pfd) {
-	int format= Module1.ChoosePixelFormat(hDC, &pfd);
-	if (format == 0 || Module1.SetPixelFormat(hDC, format, &pfd) == 0) {
+	int format= Win32.ChoosePixelFormat(hDC, &pfd);
+	if (format == 0 || Win32.SetPixelFormat(hDC, format, &pfd) == 0) {
 		return null;
 	}
-	return Module1.wglCreateContext(hDC);
+	return Win32.wglCreateContext(hDC);
 }
 
 public static unsafe void MakeCurrent(PaintEventArgs e) {
 	if (e == null) {
-		Module1.wglMakeCurrent((HDC__*)s_hDC.ToInt32(), null);
+		Win32.wglMakeCurrent((HDC__*)s_hDC.ToInt32(), null);
 	}
 	else {
 		s_g = e.Graphics;
@@ -458,12 +458,12 @@ public static unsafe void MakeCurrent(PaintEventArgs e) {
 }
 
 public static unsafe void MakeCurrent() {
-	Module1.wglMakeCurrent((HDC__*)s_hDC.ToInt32(), s_hGLRC);
+	Win32.wglMakeCurrent((HDC__*)s_hDC.ToInt32(), s_hGLRC);
 }
 
 
 public static unsafe void SwapBuffers() {
-	Module1.SwapBuffers((HDC__*)s_hDC.ToInt32());
+	Win32.SwapBuffers((HDC__*)s_hDC.ToInt32());
 }
 #endregion
 

@@ -49,7 +49,7 @@ namespace jp.sytelio.free.tuogl
     /// Win32 entry points that GL0 uses to bind OpenGL to a window.
     /// </summary>
     [SuppressUnmanagedCodeSecurity]
-    internal static unsafe class Module1
+    internal static unsafe class Win32
     {
         public const uint PFD_DOUBLEBUFFER = 0x00000001;
         public const uint PFD_DRAW_TO_WINDOW = 0x00000004;
