@@ -332,23 +332,19 @@ namespace jp.sytelio.free.tuogl
         }
         
         public static double[] GetDoublev(int pname, int size) {
-            double[] result = GetDoublev(pname, new double[size]);
-            return result;
+            return GetDoublev(pname, new double[size]);
         }
         
         public static float[] GetFloatv(int pname, int size) {
-            float[] result = GetFloatv(pname, new float[size]);
-            return result;
+            return GetFloatv(pname, new float[size]);
         }
         
         public static int[] GetIntegerv(int pname, int size) {
-            int[] result = GetIntegerv(pname, new int[size]);
-            return result;
+            return GetIntegerv(pname, new int[size]);
         }
         
         public static bool IsEnabled(int cap) {
-            bool result = app.glIsEnabled((uint)cap) != 0;
-            return result;
+            return app.glIsEnabled((uint)cap) != 0;
         }
         
         public static unsafe void Lightfv(int light, int pname, float* prms) {
@@ -638,11 +634,11 @@ namespace jp.sytelio.free.tuogl
         /// </summary>
         /// <param name="linear">True:GL_LINEAR,False:GL_NEAREST</param>
         public static void TexParameterFilter(bool linear) {
-            int flag = GL_NEAREST;
+            int filter = GL_NEAREST;
             if (linear) {
-                flag = GL_LINEAR;
+                filter = GL_LINEAR;
             }
-            TexParameterFilter(flag);
+            TexParameterFilter(filter);
         }
 
         /// <summary>
@@ -740,9 +736,8 @@ namespace jp.sytelio.free.tuogl
                 double winz, double* modelMatrix, double* projMatrix, int* viewport,
                 double* objx, double* objy, double* objz) {
 
-            int result = app.gluUnProject(
+            return app.gluUnProject(
                 winx, winy, winz, modelMatrix, projMatrix, viewport, objx, objy, objz);
-            return result;
         }
         
         /// <summary>

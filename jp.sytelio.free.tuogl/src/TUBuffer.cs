@@ -32,9 +32,8 @@ public class TUBuffer {
 	/// position. For example, 16 bytes plus 8 gives 24, with tub copied to bytes 16 to 23.
 	/// </summary>
 	public TUBuffer add(TUBuffer tub) {
-		int plim;
 		int poff= position();
-		plim= this.capacity();
+		int plim= this.capacity();
 		capacity(plim + tub.capacity());
 		return this.put(plim, tub).position(poff);
 	}
@@ -44,11 +43,7 @@ public class TUBuffer {
 	}
 	
 	public static ByteBuffer allocateDirect(int capacity) {
-		ByteBuffer b= null;
-		ByteBuffer result;
-		b = jp.sytelio.free.tuogl.java.nio.ByteBuffer.allocateDirect(capacity);
-		result = b;
-		return result;
+		return jp.sytelio.free.tuogl.java.nio.ByteBuffer.allocateDirect(capacity);
 	}
 
 	/// <summary>
@@ -56,8 +51,7 @@ public class TUBuffer {
 	/// drops the tail, and the old position is restored afterwards.
 	/// </summary>
 	public TUBuffer capacity(int newCapacity) {
-		ByteBuffer back= null;
-		back= Buf;
+		ByteBuffer back= Buf;
 		
 		int pNavi= position();
 		// Opens the whole old buffer as the copy source before it is cut to the new limit.
@@ -84,113 +78,75 @@ public class TUBuffer {
 	}
 	
 	public int capacity() {
-		int result;
-		result= Buf.capacity();
-		return result;
+		return Buf.capacity();
 	}
 	
 	public int length() {
-		int length_result;
-		length_result= Buf.limit() - Buf.position();
-		return length_result;
-		
+		return Buf.limit() - Buf.position();
 	}
 	public static ShortBuffer createBuffer(short[] src) {
-		ShortBuffer sb = null;
-		ShortBuffer result;
-		sb = allocateDirect(src.Length * 2).asShortBuffer();
+		ShortBuffer sb = allocateDirect(src.Length * 2).asShortBuffer();
 		sb.put(src);
 		sb.position(0);
-		result = sb;
-		return result;
+		return sb;
 	}
 	
 	public static IntBuffer createBuffer(int[] src) {
-		IntBuffer ib = null;
-		IntBuffer result;
-		ib = allocateDirect(src.Length * 4).asIntBuffer();
+		IntBuffer ib = allocateDirect(src.Length * 4).asIntBuffer();
 		ib.put(src);
 		ib.position(0);
-		result = ib;
-		return result;
+		return ib;
 	}
 	
 	public static FloatBuffer createBuffer(float[] src) {
-		FloatBuffer fb= null;
-		FloatBuffer result;
-		fb = allocateDirect( src.Length * 4 ).asFloatBuffer();
+		FloatBuffer fb = allocateDirect( src.Length * 4 ).asFloatBuffer();
 		fb.put(src);
 		fb.position(0);
-		result= fb;
-		return result;
+		return fb;
 	}
 	
 	public static ByteBuffer createBuffer(sbyte[] src) {
-		ByteBuffer bb= null;
-		ByteBuffer result;
-		bb= allocateDirect(src.Length);
+		ByteBuffer bb = allocateDirect(src.Length);
 		bb.put(src);
 		bb.position(0);
-		result= bb;
-		return result;
+		return bb;
 	}
 	
 	public sbyte getByte(int adr) {
-		sbyte result;
-		result= Buf.get(adr);
-		return result;
-
+		return Buf.get(adr);
 	}
 	public sbyte getByte() {
-		sbyte result;
-		result= (sbyte)Buf.get();
-		return result;
-
+		return (sbyte)Buf.get();
 	}
 	
 	public double getDouble(int adr) {
-		double result;
-		result= Buf.getDouble(adr);
-		return result;
+		return Buf.getDouble(adr);
 	}
 	
 	public float getFloat(int adr) {
-		float result;
-		result= Buf.getFloat(adr);
-		return result;
+		return Buf.getFloat(adr);
 	}
 	
 	public int getInt(int adr) {
-		int result;
-		result= Buf.getInt(adr);
-		return result;
+		return Buf.getInt(adr);
 	}
 	
 	public short getShort(int adr) {
-		short result;
-		result= Buf.getShort(adr);
-		return result;
+		return Buf.getShort(adr);
 	}
 	
 	public ushort getUShort(int adr) {
-		ushort result;
-		result= Buf.getChar(adr);
-		return result;
+		return Buf.getChar(adr);
 	}
 	public byte getUByte(int adr) {
-		byte result;
-		result= Buf.getUByte(adr);
-		return result;
+		return Buf.getUByte(adr);
 	}
 	
 	public uint getUInt(int adr) {
-		uint result;
-		result= Buf.getUInt(adr);
-		return result;
+		return Buf.getUInt(adr);
 	}
 	
 	public FloatBuffer getFloatView() {
-		FloatBuffer result;
 		if (FloatView == null) {
 			FloatView = Buf.asFloatBuffer();
 		}
@@ -198,40 +154,30 @@ public class TUBuffer {
 		// element is dropped, e.g. a byte limit of 10 gives a view limit of 2.
 		FloatView.position(Buf.position() / 1 / 4);
 		FloatView.limit(Buf.limit() / 1 / 4);
-		result= FloatView;
-		return result;
-
+		return FloatView;
 	}
 	
 	public IntBuffer getIntView() {
-		IntBuffer result;
 		if (IntView == null) {
 			IntView = Buf.asIntBuffer();
 		}
 		IntView.position(Buf.position() / 1 / 4);
 		IntView.limit(Buf.limit() / 1 / 4);
-		result= IntView;
-		return result;
-
+		return IntView;
 	}
 	
 	public  ShortBuffer getShortView() {
-		ShortBuffer result;
 		if (ShortView == null) {
 			ShortView = Buf.asShortBuffer();
 		}
 		// Short elements are 2 bytes, so a byte position of 6 becomes a view position of 3.
 		ShortView.position(Buf.position() / 1 / 2);
 		ShortView.limit(Buf.limit() / 1 / 2);
-		result= ShortView;
-		return result;
+		return ShortView;
 	}
 	
 	public bool hasRemaining() {
-		bool result;
-		result= Buf.hasRemaining();
-		return result;
-
+		return Buf.hasRemaining();
 	}
 	
 	public TUBuffer limit(int newLimit) {
@@ -240,10 +186,7 @@ public class TUBuffer {
 	}
 	
 	public int limit() {
-		int result;
-		result= Buf.limit();
-		return result;
-
+		return Buf.limit();
 	}
 	
 	public TUBuffer position(int adr) {
@@ -252,9 +195,7 @@ public class TUBuffer {
 	}
 	
 	public int position() {
-		int result;
-		result= Buf.position();
-		return result;
+		return Buf.position();
 	}
 	
 	public TUBuffer put(int adr, TUBuffer src, int off, int len) {
@@ -300,22 +241,22 @@ public class TUBuffer {
 	/// allows for same-size element types.
 	/// </summary>
 	public TUBuffer put(Array src) {
-		if (GL0.getType((Array)src) == GL0._BYTE) {
+		if (GL0.getType(src) == GL0._BYTE) {
 			Buf.put((sbyte[])src);
 		}
-		if (GL0.getType((Array)src) == GL0._FLOAT) {
+		if (GL0.getType(src) == GL0._FLOAT) {
 	        getFloatView().put((float[])src);
 		}
-		if (GL0.getType((Array)src) == GL0._INT) {
+		if (GL0.getType(src) == GL0._INT) {
 	        getIntView().put((int[])src);
 		}
-		if (GL0.getType((Array)src) == GL0._SHORT) {
+		if (GL0.getType(src) == GL0._SHORT) {
 			getShortView().put((short[])src);
 		}
-		if (GL0.getType((Array)src) == GL0._UNSIGNED_BYTE) {
+		if (GL0.getType(src) == GL0._UNSIGNED_BYTE) {
 			Buf.put((sbyte[])src);
 		}
-		if (GL0.getType((Array)src) == GL0._UNSIGNED_SHORT) {
+		if (GL0.getType(src) == GL0._UNSIGNED_SHORT) {
 			getShortView().put((short[])src);
 		}
 		return this;
@@ -390,10 +331,8 @@ public class TUBuffer {
 	/// restores the position. Capacity is not grown.
 	/// </summary>
 	public TUBuffer putLimit(TUBuffer src) {
-		int pnavi;
-		int _limitBase;
-		pnavi= position();
-		_limitBase = limit();
+		int pnavi= position();
+		int _limitBase = limit();
 		limit(_limitBase + src.length());
 		position(_limitBase);
 	

@@ -31,7 +31,7 @@ namespace jp.sytelio.free.tuogl
 
 		public TUMain()
 		{
-			bool flag = false;
+			bool ran = false;
 			try
 			{
 				TUMain.s_o = this;
@@ -43,12 +43,12 @@ namespace jp.sytelio.free.tuogl
 				// Application.Run blocks until the window closes, so the constructor does not
 				// return while the app runs.
 				Application.Run(this);
-				flag = true;
+				ran = true;
 			}
 			finally
 			{
 				// Disposes the form only when Run threw; a normal close is left to Run.
-				if (!flag) 
+				if (!ran) 
 				{
 					base.Dispose(true);
 				}
@@ -119,25 +119,14 @@ namespace jp.sytelio.free.tuogl
 		
 		public static bool isKeyDown(int code)
 		{
-			int flag;
 			// Entries are 1 after key down, -1 after key up and 0 if never pressed; only a
 			// positive value counts as down.
-			if (TUMain.s_sbaKey[code] > 0)
-			{
-				flag = 1;
-			}
-			else
-			{
-				flag = 0;
-			}
-			bool result = flag != 0;
-			return result;
+			return TUMain.s_sbaKey[code] > 0;
 		}
 		
 		public static bool isKeyDown(Keys code)
 		{
-			bool result = TUMain.isKeyDown((int)code);
-			return result;
+			return TUMain.isKeyDown((int)code);
 		}
 		
 		protected override void OnLoad(EventArgs e)
@@ -217,8 +206,7 @@ namespace jp.sytelio.free.tuogl
 
 		public static long currentTimeMillis()
 		{
-			long result = (long)timeGetTime();
-			return result;
+			return timeGetTime();
 		}
 
 		protected static TUFont s_font = null;
@@ -231,8 +219,7 @@ namespace jp.sytelio.free.tuogl
 			{
 				TUMain.s_font = new TUFont((short)24, 256);
 			}
-			TUFont result = TUMain.s_font;
-			return result;
+			return TUMain.s_font;
 		}
 		
 		public void setFrameRate(float fps)
@@ -264,30 +251,29 @@ namespace jp.sytelio.free.tuogl
 			// Time still owed until frame m_iTimerCount is due: count*1000/fps minus elapsed ms
 			// since m_lTimerStart. At 60 fps, frame 3 is due at 50 ms; with 40 ms elapsed this
 			// returns 10. Zero or negative means the frame is late.
-			int result = (int)((double)((float)(this.m_iTimerCount * 1000)) / (double)this.m_fFrameRate - (float)(TUMain.currentTimeMillis() - this.m_lTimerStart));
-			return result;
+			return (int)((float)(this.m_iTimerCount * 1000) / (double)this.m_fFrameRate - (float)(TUMain.currentTimeMillis() - this.m_lTimerStart));
 		}
 		
 		protected void timer()
 		{
-			int num = this.countTimer();
+			int delay = this.countTimer();
 			// Late frames are caught up by calling onTimer again without waiting, so the count of
 			// onTimer calls keeps pace with wall time.
-			while (num < 1)
+			while (delay < 1)
 			{
 				// On the first frame there is nothing to catch up; the start time is moved back so
 				// this frame counts as on time and the next waits one frame period.
 				if (this.m_iTimerCount <= 1)
 				{
-					this.m_lTimerStart = TUMain.currentTimeMillis() - (long)((double)((float)(this.m_iTimerCount * 1000)) / (double)this.m_fFrameRate);
-					num = 1;
+					this.m_lTimerStart = TUMain.currentTimeMillis() - (long)((float)(this.m_iTimerCount * 1000) / (double)this.m_fFrameRate);
+					delay = 1;
 					break;
 				}
-				num = this.countTimer();
+				delay = this.countTimer();
 			}
-			// The next tick always waits at least 1 ms, because the loop leaves only with num >=
+			// The next tick always waits at least 1 ms, because the loop leaves only with delay >=
 			// 1.
-			this.startTimer(num);
+			this.startTimer(delay);
 		}
 		
 		protected void startTimer(int d)
@@ -342,8 +328,7 @@ namespace jp.sytelio.free.tuogl
 		
 		public virtual bool onTouchDown(float x, float y)
 		{
-			bool result = false;
-			return result;
+			return false;
 		}
 		
 		private static sbyte[] s_sbaKey = new sbyte[256];
@@ -359,7 +344,7 @@ namespace jp.sytelio.free.tuogl
 		{
 			if (TUMain.s_fb == null)
 			{
-				TUMain.s_fb = new TUBufferEx(length, 5126);
+				TUMain.s_fb = new TUBufferEx(length, GL1.GL_FLOAT);
 				TUMain.s_fb.GLSize = 2;
 			}
 			else
@@ -374,15 +359,14 @@ namespace jp.sytelio.free.tuogl
 					TUMain.s_fb.positionIdx(0);
 				}
 			}
-			TUBufferEx result = TUMain.s_fb;
-			return result;
+			return TUMain.s_fb;
 		}
 		
 		protected static TUBufferEx allocSB(int length)
 		{
 			if (TUMain.s_sb == null)
 			{
-				TUMain.s_sb = new TUBufferEx(length, 5122);
+				TUMain.s_sb = new TUBufferEx(length, GL1.GL_SHORT);
 				TUMain.s_sb.GLSize = 2;
 			}
 			else
@@ -397,138 +381,125 @@ namespace jp.sytelio.free.tuogl
 					TUMain.s_sb.positionIdx(0);
 				}
 			}
-			TUBufferEx result = TUMain.s_sb;
-			return result;
+			return TUMain.s_sb;
 		}
 		
 		public static uint[] createTexImageRGB444()
 		{
 			uint[] array = new uint[4096];
-			int num4 = 0;
-			for (int num3 = 0; num3 < 16; num3++)
+			int i = 0;
+			for (int r = 0; r < 16; r++)
 			{
-				for (int num2 = 0; num2 < 16; num2++)
+				for (int g = 0; g < 16; g++)
 				{
-					for (int num = 0; num < 16; num++)
+					for (int b = 0; b < 16; b++)
 					{
 						// Each 4-bit channel value v becomes v*17 in 8 bits, so 15 maps to 255.
 						// The table lists all 4096 RGB444 colours with full alpha, red in the
 						// outer loop.
-						array[num4] = (uint)(num3 * 1114112 | -16777216 | num2 * 4352 | num * 17);
-						num4 = num4 + 1;
+						array[i] = (uint)(r * 1114112 | -16777216 | g * 4352 | b * 17);
+						i = i + 1;
 					}
 				}
 			}
 
-			uint[] result = array;
-			return result;
+			return array;
 		}
 		
 		public static void drawLine(float x0, float y0, float x1, float y1)
 		{
-			TUBufferEx tUBufferEx = null;
-			tUBufferEx = TUMain.allocFB(4);
-			tUBufferEx.set(x0);
-			tUBufferEx.set(y0);
-			tUBufferEx.set(x1);
-			tUBufferEx.set(y1);
-			tUBufferEx.position(0);
+			TUBufferEx fb = TUMain.allocFB(4);
+			fb.set(x0);
+			fb.set(y0);
+			fb.set(x1);
+			fb.set(y1);
+			fb.position(0);
 			// The client state is switched on only for this call and then restored to how the
 			// caller had it.
-			bool flag = GL1.IsEnabled(32884);
-			if (!flag)
+			bool enabled = GL1.IsEnabled(GL1.GL_VERTEX_ARRAY);
+			if (!enabled)
 			{
-				GL1.EnableClientState(32884);
+				GL1.EnableClientState(GL1.GL_VERTEX_ARRAY);
 			}
-			tUBufferEx.VertexPointer();
-		    GL1.DrawArrays(1, 0, 2);
-			if (!flag)
+			fb.VertexPointer();
+		    GL1.DrawArrays(GL1._LINES, 0, 2);
+			if (!enabled)
 			{
-				GL1.DisableClientState(32884);
+				GL1.DisableClientState(GL1.GL_VERTEX_ARRAY);
 			}
 		}
 		
 		public static float drawText(string text, float x, float y, float width, float height)
 		{
-			float result = TUMain.getFont().draw(text, x, y, width, height);
-			return result;
+			return TUMain.getFont().draw(text, x, y, width, height);
 		}
 		
 		public static float drawText(char[] text, float x, float y, float width, float height)
 		{
-			float result = TUMain.getFont().draw(text, x, y, width, height);
-			return result;
+			return TUMain.getFont().draw(text, x, y, width, height);
 		}
 		
 		public static float drawText(char wc, float x, float y, float width, float height)
 		{
-			float result = TUMain.getFont().draw(wc, x, y, width, height);
-			return result;
+			return TUMain.getFont().draw(wc, x, y, width, height);
 		}
 		
 		public static float drawText(string text, float x, float y)
 		{
-			float result = TUMain.getFont().draw(text, x, y);
-			return result;
+			return TUMain.getFont().draw(text, x, y);
 		}
 		
 		public static float drawText(char[] text, float x, float y)
 		{
-			float result = TUMain.getFont().draw(text, x, y);
-			return result;
+			return TUMain.getFont().draw(text, x, y);
 		}
 		
 		public static float drawText(char wc, float x, float y)
 		{
-			float result = TUMain.getFont().draw(wc, x, y);
-			return result;
+			return TUMain.getFont().draw(wc, x, y);
 		}
 		
 		public static void fillRect(float left, float top, float right, float bottom)
 		{
-			TUBufferEx tUBufferEx = null;
-			tUBufferEx = TUMain.allocFB(8);
+			TUBufferEx fb = TUMain.allocFB(8);
 			// Vertex order bottom-left, top-left, bottom-right, top-right makes the two triangles
 			// of a strip cover the rectangle.
-			tUBufferEx.set(left);
-			tUBufferEx.set(bottom);
-			tUBufferEx.set(left);
-			tUBufferEx.set(top);
-			tUBufferEx.set(right);
-			tUBufferEx.set(bottom);
-			tUBufferEx.set(right);
-			tUBufferEx.set(top);
-			tUBufferEx.position(0);
-			bool flag = GL1.IsEnabled(32884);
-			if (!flag)
+			fb.set(left);
+			fb.set(bottom);
+			fb.set(left);
+			fb.set(top);
+			fb.set(right);
+			fb.set(bottom);
+			fb.set(right);
+			fb.set(top);
+			fb.position(0);
+			bool enabled = GL1.IsEnabled(GL1.GL_VERTEX_ARRAY);
+			if (!enabled)
 			{
-				GL1.EnableClientState(32884);
+				GL1.EnableClientState(GL1.GL_VERTEX_ARRAY);
 			}
-			tUBufferEx.VertexPointer();
-			GL1.DrawArrays(5, 0, 4);
-			if (!flag)
+			fb.VertexPointer();
+			GL1.DrawArrays(GL1.GL_TRIANGLE_STRIP, 0, 4);
+			if (!enabled)
 			{
-				GL1.DisableClientState(32884);
+				GL1.DisableClientState(GL1.GL_VERTEX_ARRAY);
 			}
 		}
 		
 		public static int getHeight()
 		{
-			int result = TUMain.s_o.ClientSize.Height;
-			return result;
+			return TUMain.s_o.ClientSize.Height;
 		}
 		
 		public static int getWidth()
 		{
-			int result = TUMain.s_o.ClientSize.Width;
-			return result;
+			return TUMain.s_o.ClientSize.Width;
 		}
 
 		public static Bitmap readAssetsBitmap(string fileName)
 		{
 			// The path is relative to the exe folder; AssetsPath must end with a separator.
-			Bitmap result = new Bitmap(AppDomain.CurrentDomain.BaseDirectory + TUMain.AssetsPath + fileName);
-			return result;
+			return new Bitmap(AppDomain.CurrentDomain.BaseDirectory + TUMain.AssetsPath + fileName);
 		}
 		
 		public static void setColor(uint argb)
@@ -559,31 +530,28 @@ namespace jp.sytelio.free.tuogl
 		public static float[] UnProjectMouse(float z)
 		{
 			// Window Y goes down and GL Y goes up, so Y is flipped with height-1-MouseY.
-			GL1.UnProject((float)TUMain.MouseX, (float)(TUMain.getHeight() - TUMain.MouseY - 1), 0f, TUMain.MouseW);
-			GL1.UnProject((float)TUMain.MouseX, (float)(TUMain.getHeight() - TUMain.MouseY - 1), 1f, TUMain.WrkFA);
+			GL1.UnProject(TUMain.MouseX, TUMain.getHeight() - TUMain.MouseY - 1, 0f, TUMain.MouseW);
+			GL1.UnProject(TUMain.MouseX, TUMain.getHeight() - TUMain.MouseY - 1, 1f, TUMain.WrkFA);
 			// Fraction along the ray from near point (depth 0) to far point (depth 1) where world
 			// z is hit; the ray is parallel to that plane when both z values are equal.
-			float num = (float)(((double)z - (double)TUMain.MouseW[2]) / ((double)TUMain.WrkFA[2] - (double)TUMain.MouseW[2]));
-			TUMain.MouseW[0] = (float)(TUMain.MouseW[0] + ((double)TUMain.WrkFA[0] - (double)TUMain.MouseW[0]) * (double)num);
-			TUMain.MouseW[1] = (float)(TUMain.MouseW[1] + ((double)TUMain.WrkFA[1] - (double)TUMain.MouseW[1]) * (double)num);
+			float t = (float)(((double)z - TUMain.MouseW[2]) / ((double)TUMain.WrkFA[2] - TUMain.MouseW[2]));
+			TUMain.MouseW[0] = (float)(TUMain.MouseW[0] + ((double)TUMain.WrkFA[0] - TUMain.MouseW[0]) * t);
+			TUMain.MouseW[1] = (float)(TUMain.MouseW[1] + ((double)TUMain.WrkFA[1] - TUMain.MouseW[1]) * t);
 			TUMain.MouseW[2] = z;
 			// The same static array is returned each time, so a later call overwrites earlier
 			// results.
-			float[] result = TUMain.MouseW;
-			return result;
+			return TUMain.MouseW;
 		}
 		
 		public static float[] UnProjectMouse()
 		{
-			GL1.UnProject((float)TUMain.MouseX, (float)(TUMain.getHeight() - TUMain.MouseY - 1), TUMain.MouseW);
-			float[] result = TUMain.MouseW;
-			return result;
+			GL1.UnProject(TUMain.MouseX, TUMain.getHeight() - TUMain.MouseY - 1, TUMain.MouseW);
+			return TUMain.MouseW;
 		}
 
 		public static Bitmap readBitmap(string fileName)
 		{
-			Bitmap result = new Bitmap(AppDomain.CurrentDomain.BaseDirectory + fileName);
-			return result;
+			return new Bitmap(AppDomain.CurrentDomain.BaseDirectory + fileName);
 		}
 		
 		public void requestRender()
