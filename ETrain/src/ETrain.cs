@@ -85,7 +85,7 @@ internal class ETrain : TURetroGame3D, ITUChoose
             int type = MyMap.getType(cursorX, cursorY);
             if (type == MyMap.EKISYA)
             {
-                Station.mObj[(int)prm].addPlatform();
+                Station.mObj[prm].addPlatform();
                 return;
             }
             if (MyMap.isRail(type) && prm >= 0)
@@ -128,9 +128,9 @@ internal class ETrain : TURetroGame3D, ITUChoose
                 }
                 // setRail returns how many four-int segments it laid, and the end of the last one
                 // becomes the start of the next stretch.
-                int num = MyMap.setRail(ETrain.Plan);
-                EndX = ETrain.Plan[num * 4 - 4];
-                EndY = ETrain.Plan[num * 4 - 3];
+                int laid = MyMap.setRail(ETrain.Plan);
+                EndX = ETrain.Plan[laid * 4 - 4];
+                EndY = ETrain.Plan[laid * 4 - 3];
             }
             else
             {
@@ -161,8 +161,8 @@ internal class ETrain : TURetroGame3D, ITUChoose
             }
             // Cells are 100 world units wide, so the view follows the pointer by the distance
             // moved in cells.
-            ETrain.CenterX += (float)(ETrain.EndX - ETrain.StartX) * 100f;
-            ETrain.CenterY += (float)(ETrain.EndY - ETrain.StartY) * 100f;
+            ETrain.CenterX += (ETrain.EndX - ETrain.StartX) * 100f;
+            ETrain.CenterY += (ETrain.EndY - ETrain.StartY) * 100f;
             ETrain.StartX = EndX;
             ETrain.StartY = EndY;
         }
@@ -175,12 +175,12 @@ internal class ETrain : TURetroGame3D, ITUChoose
     public override void onMouseWheel(int d)
     {
         // Each wheel step changes Mag by 0.25, and the value is clamped to the range 0.75 to 2.
-        ETrain.Mag += (float)d / 4f;
-        if ((double)ETrain.Mag < 0.75)
+        ETrain.Mag += d / 4f;
+        if (ETrain.Mag < 0.75f)
         {
             ETrain.Mag = 0.75f;
         }
-        if ((double)ETrain.Mag > 2.0)
+        if (ETrain.Mag > 2f)
         {
             ETrain.Mag = 2f;
         }
@@ -216,11 +216,11 @@ internal class ETrain : TURetroGame3D, ITUChoose
         }
         // Speed is used as an exponent, so each step doubles the ticks per frame: Speed 3 gives 8
         // elapse calls. A negative Speed truncates to 0 ticks.
-        int num = (int)Math.Pow(2.0, (double)ETrain.Speed);
-        while (num > 0)
+        int ticks = (int)Math.Pow(2.0, ETrain.Speed);
+        while (ticks > 0)
         {
             elapse();
-            num--;
+            ticks--;
         }
         base.Invalidate();
     }
@@ -249,16 +249,16 @@ internal class ETrain : TURetroGame3D, ITUChoose
     }
     private void renewCamera()
     {
-        // Dividing the eye distance and the orthographic extent by num scales both views with Mag.
-        float num = 0.0453f * ETrain.Mag;
+        // Dividing the eye distance and the orthographic extent by scale zooms both views with Mag.
+        float scale = 0.0453f * ETrain.Mag;
         // Angle times pi over 128 turns the 256ths into radians.
-        mTUC.fEyeX = (float)Math.Cos((double)((float)Angle) * 3.1415926535897931 / 128.0) * 200f / num;
-        mTUC.fEyeY = (float)Math.Sin((double)((float)Angle) * 3.1415926535897931 / 128.0) * 200f / num;
-        mTUC.fEyeZ = 115.6f / num;
+        mTUC.fEyeX = (float)Math.Cos(Angle * Math.PI / 128.0) * 200f / scale;
+        mTUC.fEyeY = (float)Math.Sin(Angle * Math.PI / 128.0) * 200f / scale;
+        mTUC.fEyeZ = 115.6f / scale;
         mTUPE.fWidth = TURetroGame.getWidthf();
         mTUPE.fHeight = TURetroGame.getHeightf();
-        mTUPA.fWidth = TURetroGame.getWidthf() / num;
-        mTUPA.fHeight = TURetroGame.getHeightf() / num;
+        mTUPA.fWidth = TURetroGame.getWidthf() / scale;
+        mTUPA.fHeight = TURetroGame.getHeightf() / scale;
         if (Perspective)
         {
             mTUP = mTUPE;
@@ -275,69 +275,69 @@ internal class ETrain : TURetroGame3D, ITUChoose
             GL1.Enable(GL0._COLOR_MATERIAL);
             GL1.EnableClientState(GL0._NORMAL_ARRAY);
             TUPrimitive.bNormal = true;
-            float num = 0.5f;
-            float num2 = 0.5f;
-            float b = 0.5f;
+            float red = 0.5f;
+            float green = 0.5f;
+            float blue = 0.5f;
             // Count wraps every 5184000 ticks and 14400 ticks make one unit of hour, so the hour
             // runs 0 to 360, e.g. 1944000 / 14400 = 135.
-            float num3 = (float)(Count % 5184000) / 14400f;
+            float hour = (Count % 5184000) / 14400f;
             // Before hour 90 the red and green ambient channels are lowered by up to 1.5 and then
             // clamped at 0, which leaves blue as the night tint.
-            if (num3 < 90f)
+            if (hour < 90f)
             {
-                num -= (90f - num3) / 60f;
-                num2 -= (90f - num3) / 60f;
+                red -= (90f - hour) / 60f;
+                green -= (90f - hour) / 60f;
             }
             // After hour 255 red fades, and green already fades after 240, so the ambient light
             // turns toward warm and then dark.
-            if (num3 > 255f)
+            if (hour > 255f)
             {
-                num -= (num3 - 255f) / 60f;
+                red -= (hour - 255f) / 60f;
             }
-            if (num3 > 240f)
+            if (hour > 240f)
             {
-                num2 -= (num3 - 240f) / 60f;
+                green -= (hour - 240f) / 60f;
             }
-            if ((double)num < 0.0)
+            if (red < 0f)
             {
-                num = 0f;
+                red = 0f;
             }
-            if ((double)num2 < 0.0)
+            if (green < 0f)
             {
-                num2 = 0f;
+                green = 0f;
             }
-            float[] value = new float[]
+            float[] ambient = new float[]
             {
-                num,
-                num2,
-                b,
+                red,
+                green,
+                blue,
                 1f
             };
-            GL1.Lightfv(GL0._LIGHT0, GL0._AMBIENT, value);
-            float num4 = 0f;
+            GL1.Lightfv(GL0._LIGHT0, GL0._AMBIENT, ambient);
+            float sun = 0f;
             // The light position moves only between hours 90 and 270, sweeping a half circle, and
-            // outside that range the diffuse light is zero because num4 stays 0.
-            if ((double)num3 > 90.0 && (double)num3 < 270.0)
+            // outside that range the diffuse light is zero because sun stays 0.
+            if (hour > 90f && hour < 270f)
             {
-                double num5 = (double)(num3 - 90f) / 180.0 * 3.1415926535897931;
-                num4 = (float)Math.Sin(num5);
-                float[] value2 = new float[]
+                double sunAngle = (hour - 90f) / 180.0 * Math.PI;
+                sun = (float)Math.Sin(sunAngle);
+                float[] position = new float[]
                 {
-                    (float)Math.Cos(num5) * 2f,
+                    (float)Math.Cos(sunAngle) * 2f,
                     -1f,
-                    num4 * 2f,
+                    sun * 2f,
                     0f
                 };
-                GL1.Lightfv(GL0._LIGHT0, GL0._POSITION, value2);
+                GL1.Lightfv(GL0._LIGHT0, GL0._POSITION, position);
             }
-            float[] value3 = new float[]
+            float[] diffuse = new float[]
             {
-                num4 * num,
-                num4 * num2,
-                num4 * b,
+                sun * red,
+                sun * green,
+                sun * blue,
                 1f
             };
-            GL1.Lightfv(GL0._LIGHT0, GL0._DIFFUSE, value3);
+            GL1.Lightfv(GL0._LIGHT0, GL0._DIFFUSE, diffuse);
         }
         GL1.Enable(GL0._DEPTH_TEST);
         GL1.EnableClientState(GL0._COLOR_ARRAY);
@@ -348,17 +348,17 @@ internal class ETrain : TURetroGame3D, ITUChoose
         // Rotation frames skip this so the view does not jump.
         if ((TUMain.MouseL || MoveCenter) && !bRotate)
         {
-            float num6 = WorldX - TUMain.MouseW[0];
-            float num7 = WorldY - TUMain.MouseW[1];
-            if (num6 != 0f || num7 != 0f)
+            float dx = WorldX - TUMain.MouseW[0];
+            float dy = WorldY - TUMain.MouseW[1];
+            if (dx != 0f || dy != 0f)
             {
                 if (!MoveCenter)
                 {
                     MoveMouse = true;
                 }
-                CenterX += num6;
-                CenterY += num7;
-                GL1.Translatef(-num6, -num7, 0f);
+                CenterX += dx;
+                CenterY += dy;
+                GL1.Translatef(-dx, -dy, 0f);
                 // The cached map geometry depends on the centre and is cleared whenever the centre
                 // moves.
                 MyMap.mTUE.clear();
@@ -381,7 +381,7 @@ internal class ETrain : TURetroGame3D, ITUChoose
         TUPrimitive.bNormal = false;
         if (Command != 0)
         {
-            MyModel.mTUE["Cursor"].draw((float)(getCursorX() * 100), (float)(getCursorY() * 100), 0f);
+            MyModel.mTUE["Cursor"].draw(getCursorX() * 100, getCursorY() * 100, 0f);
         }
         GL1.DisableClientState(GL0._COLOR_ARRAY);
         GL1.Disable(GL0._DEPTH_TEST);
@@ -434,7 +434,7 @@ internal class ETrain : TURetroGame3D, ITUChoose
                             GL1.Color4ABGR(570490879u);
                         }
                         TUPrimitive.bColor = false;
-                        MyModel.mTUE["Cursor"].draw((float)(j * 100), (float)(i * 100), 0f);
+                        MyModel.mTUE["Cursor"].draw(j * 100, i * 100, 0f);
                         TUPrimitive.bColor = true;
                         if (j == EndX)
                         {
@@ -464,8 +464,8 @@ internal class ETrain : TURetroGame3D, ITUChoose
             return;
         }
         Command = 0;
-        TU2DWindow tU2DWindow = mWnd["Menu"];
-        tU2DWindow.Enable = !tU2DWindow.Enable;
+        TU2DWindow menu = mWnd["Menu"];
+        menu.Enable = !menu.Enable;
     }
     /// <summary>
     /// Several buttons can be checked on one call, and this always returns true.
@@ -531,7 +531,7 @@ internal class ETrain : TURetroGame3D, ITUChoose
     private static void elapse()
     {
         ETrain.Count++;
-        mDT.set((long)Count);
+        mDT.set(Count);
         Train.elapseAll();
     }
     /// <summary>
