@@ -41,22 +41,22 @@ namespace jp.sytelio.free.tugame
 
         public float getFX()
         {
-            return (float)(X - Width / 2);
+            return X - Width / 2;
         }
 
         public float getFY()
         {
-            return (float)(Y - Height / 2);
+            return Y - Height / 2;
         }
 
         public float getTX()
         {
-            return (float)(X + Width / 2);
+            return X + Width / 2;
         }
 
         public float getTY()
         {
-            return (float)(Y + Height / 2);
+            return Y + Height / 2;
         }
     }
 

@@ -61,11 +61,11 @@ namespace jp.sytelio.free.tugame
         public float getX() {
             // CX and CY anchor to a fraction of the container, and AX and AY offset by a fraction
             // of the shape's own size. Example: CX 0.5 with AX 0.5 centers the shape horizontally.
-            return (float)(X + getWW() * CX - getWidth() * AX);
+            return X + getWW() * CX - getWidth() * AX;
         }
 
         public float getY() {
-            return (float)(Y + getWH() * CY - getHeight() * AY);
+            return Y + getWH() * CY - getHeight() * AY;
         }
 
         public void setColor(uint argb) {

@@ -93,42 +93,42 @@ namespace jp.sytelio.free.tugame
 
         public float getFBX()
         {
-            return (float)(getFMX() + BorderWidth);
+            return getFMX() + BorderWidth;
         }
 
         public float getFBY()
         {
-            return (float)(getFMY() + BorderWidth);
+            return getFMY() + BorderWidth;
         }
 
         public float getFMX()
         {
-            return (float)(getFX() + Margin);
+            return getFX() + Margin;
         }
 
         public float getFMY()
         {
-            return (float)(getFY() + Margin);
+            return getFY() + Margin;
         }
 
         public float getTBX()
         {
-            return (float)(getTMX() - BorderWidth);
+            return getTMX() - BorderWidth;
         }
 
         public float getTBY()
         {
-            return (float)(getTMY() - BorderWidth);
+            return getTMY() - BorderWidth;
         }
 
         public float getTMX()
         {
-            return (float)(getTX() - Margin);
+            return getTX() - Margin;
         }
 
         public float getTMY()
         {
-            return (float)(getTY() - Margin);
+            return getTY() - Margin;
         }
 
         [return: MarshalAs(UnmanagedType.U1)] 

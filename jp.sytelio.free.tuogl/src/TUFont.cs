@@ -535,8 +535,8 @@ namespace jp.sytelio.free.tuogl
 		public void VertexPointerWH(float x, float y, float sx, float sy)
 		{
 			// bReverse flips the vertical direction, for Y-down projections.
-			if (bReverse) VertexPointer(x, y, (float)(x + sx), (float)(y + sy));
-			else VertexPointer(x, y, (float)(x + sx), (float)(y - sy));
+			if (bReverse) VertexPointer(x, y, x + sx, y + sy);
+			else VertexPointer(x, y, x + sx, y - sy);
 		}
 	}
 }

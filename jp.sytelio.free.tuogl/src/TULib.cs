@@ -95,9 +95,9 @@ namespace jp.sytelio.free.tuogl
         {
             // A zero-length vector makes n zero, and the division then fills a with NaN.
             float n = (float)Math.Sqrt(x * x + y * y + z * z);
-            a[0] = (float)(x/n*nl);
-            a[1] = (float)(y/n*nl);
-            a[2] = (float)(z/n*nl);
+            a[0] = x/n*nl;
+            a[1] = y/n*nl;
+            a[2] = z/n*nl;
         }
 
         // パターンファイル読み込み (文字列の配列を返す)
